@@ -1,0 +1,190 @@
+using System;
+using UnityEngine;
+using UnityEngine.Scripting;
+
+/// <summary>
+/// Runs a staged splat-then-drip effect while the assist runs; only the Dripping stage registers
+/// colliders for marking.
+/// </summary>
+public class Assist_DripEffect : MonoBehaviour
+{
+    [Serializable]
+    public struct DripData
+    {
+        public SpriteRenderer9Slice NineSlice;
+
+        public Collider2D[] Colliders;
+
+        public float Delay;
+
+        public float Duration;
+
+        public Vector2 SizeDelta;
+
+        [HideInInspector]
+        public RectTransformInfo RTInfo;
+    }
+
+
+    private enum Stages
+    {
+        None,
+        Waiting,
+        Splating,
+        Dripping
+    }
+
+    [SerializeField]
+    private SweepAssist assist;
+
+    [SerializeField]
+    private Assist_DripEffect.DripData[] drips;
+
+    [SerializeField]
+    private float triggerDelay;
+
+    [SerializeField]
+    private UnityEngine.ParticleSystem[] splatParticles;
+
+    [SerializeField]
+    private Vector2 splatSwing = new Vector2(0f, 1f);
+
+    [SerializeField]
+    private float splatDuration = 0.3f;
+
+    private float triggerTime = -1f;
+
+    private Assist_DripEffect.Stages stage;
+
+    public void Awake()
+    {
+        for (int i = 0; i < this.drips.Length; i++)
+        {
+            // Captures the authored rect layout once so each frame animates from the original
+            // offsets and scale.
+            this.drips[i].RTInfo = new RectTransformInfo(this.drips[i].NineSlice.transform as RectTransform);
+        }
+        this.SetStage(Assist_DripEffect.Stages.None);
+    }
+
+    private bool IsColliders(Assist_DripEffect.Stages stage)
+    {
+        return stage == Assist_DripEffect.Stages.Dripping;
+    }
+
+    private bool IsEnabled(Assist_DripEffect.Stages stage)
+    {
+        return stage != Assist_DripEffect.Stages.None && stage != Assist_DripEffect.Stages.Waiting;
+    }
+
+    private void SetStage(Assist_DripEffect.Stages newStage)
+    {
+        // Old and new flags are compared so BeginMarking and EndMarking fire only when the stage
+        // enters or leaves Dripping.
+        bool flag = this.IsColliders(this.stage);
+        bool flag2 = this.IsEnabled(this.stage);
+        this.stage = newStage;
+        bool flag3 = this.IsColliders(this.stage);
+        bool flag4 = this.IsEnabled(this.stage);
+        for (int i = 0; i < this.drips.Length; i++)
+        {
+            Assist_DripEffect.DripData dripData = this.drips[i];
+            dripData.NineSlice.gameObject.SetActive(flag4);
+        }
+        if (flag != this.IsColliders(this.stage))
+        {
+            for (int j = 0; j < this.drips.Length; j++)
+            {
+                Assist_DripEffect.DripData dripData2 = this.drips[j];
+                for (int k = 0; k < dripData2.Colliders.Length; k++)
+                {
+                    if (flag3)
+                    {
+                        this.assist.BeginMarking(dripData2.Colliders[k].transform, dripData2.Colliders[k]);
+                    }
+                    else
+                    {
+                        this.assist.EndMarking(dripData2.Colliders[k].transform);
+                    }
+                }
+            }
+        }
+        // Each entry into Dripping emits 4 particles per particle system at each drip, 0.5 units
+        // below it.
+        if (this.stage == Assist_DripEffect.Stages.Dripping)
+        {
+            for (int l = 0; l < this.drips.Length; l++)
+            {
+                Assist_DripEffect.DripData dripData3 = this.drips[l];
+                for (int m = 0; m < this.splatParticles.Length; m++)
+                {
+                    this.splatParticles[m].transform.position = dripData3.NineSlice.transform.position + Vector3.down * 0.5f;
+                    this.splatParticles[m].Emit(4);
+                }
+            }
+        }
+    }
+
+    public void Update()
+    {
+        if (this.assist.IsRunning)
+        {
+            if (this.stage == Assist_DripEffect.Stages.None)
+            {
+                // Rising edge of the assist: the countdown starts from the current time.
+                this.triggerTime = Time.time + this.triggerDelay;
+                this.SetStage(Assist_DripEffect.Stages.Waiting);
+            }
+        }
+        else if (this.stage != Assist_DripEffect.Stages.None)
+        {
+            this.SetStage(Assist_DripEffect.Stages.None);
+            // Resetting to -1 stops the per-frame layout updates below.
+            this.triggerTime = -1f;
+        }
+        if (this.stage == Assist_DripEffect.Stages.Waiting && Time.time >= this.triggerTime)
+        {
+            this.SetStage(Assist_DripEffect.Stages.Splating);
+        }
+        if (this.stage == Assist_DripEffect.Stages.Splating && Time.time >= this.triggerTime + this.splatDuration)
+        {
+            this.SetStage(Assist_DripEffect.Stages.Dripping);
+        }
+        if (this.triggerTime >= 0f && Time.time >= this.triggerTime)
+        {
+            for (int i = 0; i < this.drips.Length; i++)
+            {
+                Assist_DripEffect.DripData dripData = this.drips[i];
+                RectTransform rectTransform = dripData.NineSlice.transform as RectTransform;
+                // Each drip has its own delay, so f is negative until that drip's start and both
+                // fractions then clamp to 0.
+                float f = Time.time - (this.triggerTime + dripData.Delay);
+                float num = Mathf.InverseLerp(0f, this.splatDuration, f);
+                // Growth runs from splatDuration to Duration; Duration must exceed splatDuration
+                // or InverseLerp gives no ramp.
+                float num2 = Mathf.InverseLerp(this.splatDuration, dripData.Duration, f);
+                Vector2 vector = dripData.SizeDelta * Easing.PowerIn(0f, 1f, 2f, num2);
+                Vector2 inflationWeights = dripData.NineSlice.GetInflationWeights();
+                Vector2 vector2 = dripData.RTInfo.OffsetMin;
+                Vector2 vector3 = dripData.RTInfo.OffsetMax;
+                vector2 -= Vector2.Scale(vector, inflationWeights);
+                // The weights split the growth between edges; with weight (0,1) all vertical
+                // growth goes to the min edge.
+                vector3 += Vector2.Scale(vector, new Vector2(1f - inflationWeights.x, 1f - inflationWeights.y));
+                if (num < 1f)
+                {
+                    Vector2 b = (vector2 + vector3) / 2f;
+                    Vector2 a = Vector2.Lerp(Vector2.zero, b, num);
+                    // The parabola num*(1-num) peaks at 0.25 at mid-splat, so with splatSwing
+                    // (0,1) the drip rises 0.25 units and settles back.
+                    a += this.splatSwing * num * (1f - num);
+                    vector2 += a - b;
+                    vector3 += a - b;
+                }
+                rectTransform.offsetMin = vector2;
+                rectTransform.offsetMax = vector3;
+                rectTransform.localScale = dripData.RTInfo.Scale * Easing.PowerIn(0f, 1f, 1f, num);
+            }
+        }
+    }
+}
