@@ -78,7 +78,7 @@ public class ExperienceBar : MonoBehaviour
 		if(experienceNumber) {experienceNumber.text = "MAX";}
 	}
 
-	public IEnumerator AnimateTo (ExperienceGainResult result, int endLevelIndex, int endExperience, GetExperienceRequiredDelegate getExperienceRequired, LevelUpDelegate levelUpCallback) {
+	public IEnumerator AnimateTo (ExperienceGainResult result, int endLevelIndex, int endExperience, GetExperienceRequiredDelegate getExperienceRequired, LevelUpDelegate levelUpCallback = null) {
 		// Delay
 		yield return new WaitForSeconds(.7f);
 

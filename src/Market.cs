@@ -315,7 +315,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
     {
         Register();
 
-        jarsSinceLastUnlock = Mathf.Clamp(Persistence.GetInt(JarsSinceLastUnlockKey), 0, JarsSinceLastUnlockSafetyLimit);
+        jarsSinceLastUnlock = Mathf.Clamp(Persistence.GetInt(JarsSinceLastUnlockKey, 0), 0, JarsSinceLastUnlockSafetyLimit);
         Debug.LogFormat(this, "{0} jars since last unlock", jarsSinceLastUnlock);
 
         CalculateCoinBuyValues();

@@ -14,6 +14,7 @@ public class Menu : MonoBehaviour {
 
 	public static readonly int EnterStateId = Animator.StringToHash("Enter");
 	public static readonly int ExitStateId = Animator.StringToHash("Exit");
+	public const int BaseLayerIndex = 0;
 
 	/*
 	 * Unity Interface

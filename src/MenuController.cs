@@ -61,7 +61,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     if (source.gameObject == coinCounter.gameObject)
     {
-      if (Tutorial.State.NavigationMode == Tutorial.State.NavigationModes.Full)
+      if (Tutorial.State.NavigationMode == Tutorial.NavigationModes.Full)
       {
         // Boosts are cleared only outside play, so opening the shop mid-game keeps the boosts
         // already chosen.
@@ -76,7 +76,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     }
     else if (source.gameObject == gemCounter.gameObject)
     {
-      if (Tutorial.State.NavigationMode == Tutorial.State.NavigationModes.Full)
+      if (Tutorial.State.NavigationMode == Tutorial.NavigationModes.Full)
       {
         if (Singleton<Game>.Shared.State != Game.States.Playing)
           Singleton<Boosts>.Shared.Clear();
@@ -87,7 +87,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     }
     else if (source == lifeCounter.BuyButton)
     {
-      if (Tutorial.State.NavigationMode == Tutorial.State.NavigationModes.Full)
+      if (Tutorial.State.NavigationMode == Tutorial.NavigationModes.Full)
       {
         if (Singleton<Game>.Shared.State != Game.States.Playing)
           Singleton<Boosts>.Shared.Clear();

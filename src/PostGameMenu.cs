@@ -685,8 +685,8 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 
 		Singleton<MailDialog>.Shared.Show(
 			content,
-			onRewardClicked: () => { rewardAnimation = StartCoroutine(AnimateReward(content.Reward)); },
-			onClosed: () => { isMailDone = true; }
+			economyUpdateCallback: () => { rewardAnimation = StartCoroutine(AnimateReward(content.Reward)); },
+			completionCallback: () => { isMailDone = true; }
 		);
 
 		while (!isMailDone) {

@@ -250,7 +250,7 @@ public class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandler, IMen
                         // cancelled.
                         bumpAnimation.DidEnd((bool wasCancelled) =>
                         {
-                                ProfileDialog.Shared.Show(character, wasAlreadyScanned ? ProfileDialog.ShowModes.AlreadyScanned : ProfileDialog.ShowModes.SuccessfullyScanned);
+                                ProfileDialog.Shared.Show(character, wasAlreadyScanned ? ProfileDialog.ShowModes.DuplicateScan : ProfileDialog.ShowModes.AnimatedScan);
                                 captureParticle.Stop();
                         });
                 }

@@ -87,7 +87,7 @@ public class TeamMemberExperiencePanel : MonoBehaviour {
 
     var yields = new List<YieldInstruction>();
 
-    yields.Add(StartCoroutine(experienceBar.AnimateTo(result, endLevel, endExperience, getExperienceRequired, levelUpAtIndex: delegate (int levelIndex) {
+    yields.Add(StartCoroutine(experienceBar.AnimateTo(result, endLevel, endExperience, getExperienceRequired, levelUpCallback: delegate (int levelIndex) {
       // Each level-up during the animation refreshes the description for the new level.
       teamMemberView.Doll.ChangeIsReadyToAssist(true);
 

@@ -1,0 +1,8 @@
+/// <summary>
+/// How a shared counter shows under a menu.
+/// </summary>
+public enum ElementModes {
+	NotVisible,
+	NotInteractable,
+	Interactable,
+}

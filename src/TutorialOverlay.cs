@@ -1,0 +1,39 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Opens the current tutorial step's message once during play, until its close button is tapped.
+/// </summary>
+public class TutorialOverlay : Singleton<TutorialOverlay>, BasicButton.IClickHandler {
+	[SerializeField] GameObject dialog;
+	[SerializeField] TextMeshProUGUI messageText;
+	[SerializeField] BasicButton closeButton;
+
+	Tutorial.Step shownStep;
+
+	public bool IsDialogOpen {
+		get { return dialog.activeSelf; }
+	}
+
+	protected void Awake() {
+		Register();
+		dialog.SetActive(false);
+	}
+
+	protected void Update() {
+		var step = Tutorial.State;
+		if (step != shownStep && !string.IsNullOrEmpty(step.Message) && Singleton<Game>.Shared.State == Game.States.Playing) {
+			shownStep = step;
+			messageText.text = step.Message;
+			dialog.SetActive(true);
+		}
+	}
+
+	bool BasicButton.IClickHandler.OnClicked(BasicButton source) {
+		if (source == closeButton) {
+			dialog.SetActive(false);
+			return true;
+		}
+		return false;
+	}
+}
