@@ -45,8 +45,11 @@ namespace UnityEngine {
 				}
 				return tr;
 			}
+			// A component added for a RequireComponent is handed out by the first AddComponent of that type.
+			var auto = comps.Find(c => c.m_Auto && c.GetType() == t);
+			if (auto != null) { auto.m_Auto = false; return auto; }
 			if (require) foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+				if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0).m_Auto = true;
 			var c = Make(t);
 			Engine.Wake(this);
 			return c;
@@ -73,7 +76,7 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		internal GameObject m_Go;
-		internal bool m_Awoken, m_EnabledSent, m_Started;
+		internal bool m_Awoken, m_EnabledSent, m_Started, m_Auto;
 		protected Component() { m_Go = GameObject.adding; }
 		public GameObject gameObject => m_Go;
 		public Transform transform => m_Go?.transform;

@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems {
 		public bool dragging { get; set; }
 		// A tap names its object without a raycaster, so the main camera stands in.
 		public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : Camera.main;
-		public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : Camera.main;
 	}
 
 	public struct RaycastResult {
@@ -39,7 +38,6 @@ namespace UnityEngine.EventSystems {
 		public Vector3 worldPosition;
 		public Vector3 worldNormal;
 		public Vector2 screenPosition;
-		public bool isValid => module != null && gameObject != null;
 	}
 
 	public abstract class BaseRaycaster : UIBehaviour {

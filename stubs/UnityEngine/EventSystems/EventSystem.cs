@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.EventSystems {
 	public static class EventSystem {
-		public const float DragThreshold = 10f;
+		const float DragThreshold = 10f;
 		static PointerEventData press;
 
 		// Down, up and click, each to the nearest handler up from the named object.

@@ -5,8 +5,6 @@ namespace UnityEngine.EventSystems {
 		protected virtual void Start() {}
 		protected virtual void OnEnable() {}
 		protected virtual void OnDisable() {}
-		protected virtual void OnDestroy() {}
 		protected virtual void OnCanvasGroupChanged() {}
-		public virtual bool IsActive() => isActiveAndEnabled;
 	}
 }

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
 	public class Slider : UIBehaviour {
+		[System.Serializable]
 		public class SliderEvent : UnityEvent<float> {}
 
 		[SerializeField] float m_MinValue;

@@ -17,9 +17,7 @@ namespace UnityEngine.UI {
 
 		public RectOffset padding { get => m_Padding; set => SetProperty(ref m_Padding, value); }
 		public TextAnchor childAlignment { get => m_ChildAlignment; set => SetProperty(ref m_ChildAlignment, value); }
-		public float minWidth => totals[0];
 		public float preferredWidth => totals[1];
-		public float minHeight => totals[3];
 		public float preferredHeight => totals[4];
 		protected RectTransform rectTransform => GetComponent<RectTransform>();
 		protected List<RectTransform> rectChildren { get; private set; } = new List<RectTransform>();

@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine {
 	public struct UIVertex {
 		public Vector3 position;
-		public Color32 color;
 	}
 }
 
