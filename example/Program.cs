@@ -11,6 +11,9 @@ public static class Program
 	{
 		string data = Host.FindDataDir();
 		string save = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
+#if DEBUG
+		UnityEngine.Debug.isDebugBuild = true;
+#endif
 		Host.Start(data, save);
 		string line;
 		while ((line = Console.ReadLine()) != null)

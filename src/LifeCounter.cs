@@ -62,6 +62,7 @@ public class LifeCounter : MonoBehaviour {
 		if (!CancelablePromise.IsRunning(spendPromise)) {
 			ShowLives(lives);
 		}
+		OnGrowthTimerTicked(Singleton<Player>.Shared.CalculateGrowthSecondsRemaining());
 	}
 
 	void OnGrowthTimerTicked(int? secondsRemaining) {

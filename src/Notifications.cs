@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.iOS;
 
 public class Notifications : Singleton<Notifications>
 {
@@ -99,23 +100,37 @@ public class Notifications : Singleton<Notifications>
 
   static void UpdateNotificationRegistration()
   {
-    isFullyRegistered = false;
+    isFullyRegistered = NotificationServices.enabledNotificationTypes != NotificationType.None;
   }
 
   public static void RegisterForNotifications()
   {
+    NotificationServices.RegisterForNotifications(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound);
   }
 
   public static void UnregisterFromNotifications()
   {
+    NotificationServices.UnregisterForRemoteNotifications();
   }
 
   static void CancelNotification(string notificationId)
   {
+    foreach (LocalNotification notification in NotificationServices.scheduledLocalNotifications)
+    {
+      if (notificationId.Equals(notification.userInfo[InternalIdKey]))
+        NotificationServices.CancelLocalNotification(notification);
+    }
   }
 
   static void ScheduleNotification(string notificationId, DateTime fireDate, NotificationData data)
   {
+    CancelNotification(notificationId);
+    LocalNotification notification = new LocalNotification();
+    notification.fireDate = fireDate;
+    notification.alertAction = data.ActionButtonLabel;
+    notification.alertBody = data.AlertBodies[UnityEngine.Random.Range(0, data.AlertBodies.Length)];
+    notification.userInfo = new Dictionary<string, string> { { InternalIdKey, notificationId } };
+    NotificationServices.ScheduleLocalNotification(notification);
   }
 
   public static void ClearLivesFullNotification()

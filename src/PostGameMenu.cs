@@ -153,7 +153,9 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 		}
 	}
 
-	void IPointerDownHandler.OnPointerDown(PointerEventData eventData) {}
+	void IPointerDownHandler.OnPointerDown(PointerEventData eventData) {
+		skipReady = true;
+	}
 
 	protected void Awake() {
 		Register();

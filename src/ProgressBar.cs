@@ -57,8 +57,6 @@ public class ProgressBar : MonoBehaviour
       // Runs only once the mask hierarchy is set up; SetMask reads the foreground width.
       SetPosition(value, max);
     }
-
-    SetPosition(2, 3);
   }
 
   public void Snap(int value, int max)
