@@ -51,23 +51,6 @@ public class CollectionJobsTests
 		return file;
 	}
 
-	/// <summary>Runs the commands and returns what the game printed to standard output meanwhile.</summary>
-	static string Printed(params string[] commands)
-	{
-		TextWriter before = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			TestGame.Run(commands);
-		}
-		finally
-		{
-			Console.SetOut(before);
-		}
-		return printed.ToString();
-	}
-
 	[Fact]
 	public void J20_TheCollectionHasATabPerRecipeGroupAndShowsEachCharactersState()
 	{
@@ -130,7 +113,7 @@ public class CollectionJobsTests
 	public void J22_AScannedCodeMarksItsCharacterAndOpensItsProfileAnimatedThenAsADuplicate()
 	{
 		StartWith(0, ("eclair", "IsOwned"));
-		string printed = Printed("tap UI/rightFooterButton", "camera " + CodeImage("CC-1-05"), "tap UI/rightFooterButton", "wait 0.9");
+		string printed = TestGame.Printed("tap UI/rightFooterButton", "camera " + CodeImage("CC-1-05"), "tap UI/rightFooterButton", "wait 0.9");
 		Assert.Contains("movie: scan-tutorial.mp4", printed);
 		Assert.True(Record("eclair").IsScanned);
 		string screen = Host.Show();
@@ -146,7 +129,7 @@ public class CollectionJobsTests
 		Assert.Contains("button UI/backButton", screen);
 
 		// Back to the camera, which still sees the code: a duplicate, and the video does not play again.
-		printed = Printed("key Escape", "wait 1");
+		printed = TestGame.Printed("key Escape", "wait 1");
 		Assert.DoesNotContain("movie:", printed);
 		screen = Host.Show();
 		Assert.Contains("menu: ProfileDialog", screen);

@@ -57,6 +57,10 @@ public class EconomyJobsTests
 			saved["Character." + id + ".IsOwned"] = 1;
 		saved[Market.JarsSinceLastUnlockKey] = 5;
 		string save = TestGame.Start(saved);
+		// Today's daily quest is rolled at random: pin one that two jars do not pay for.
+		PlayerPrefs.SetString(Quest.GetKeyForInstanceId(Quest.PrefabNameFormat, Player.DailyQuestInstanceId), "DailyPlay");
+		PlayerPrefs.Save();
+		TestGame.Restart(save);
 		Market market = Singleton<Market>.Shared;
 		Assert.Equal(8, market.NotOwnedUnjarWeighting);
 

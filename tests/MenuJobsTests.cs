@@ -8,23 +8,6 @@ using Xunit;
 
 public class MenuJobsTests
 {
-	/// <summary>Runs the commands and returns what the game printed to standard output meanwhile.</summary>
-	static string Printed(params string[] commands)
-	{
-		TextWriter before = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			TestGame.Run(commands);
-		}
-		finally
-		{
-			Console.SetOut(before);
-		}
-		return printed.ToString();
-	}
-
 	static List<LocalNotification> Scheduled(string id)
 	{
 		return NotificationServices.scheduledLocalNotifications.Where(n => id.Equals(n.userInfo["InternalId"])).ToList();
@@ -137,12 +120,12 @@ public class MenuJobsTests
 	public void J32_MoreGamesAndAdInformationOpenTheirPagesAndGoBackToSettings()
 	{
 		TestGame.Start(TestGame.Veteran());
-		string printed = Printed("tap UI/TitleMenu/settingsButton", "tap UI/SettingsDialog/moreGamesButton", "tap UI/MoreGamesDialog/shoppieDashButton");
+		string printed = TestGame.Printed("tap UI/TitleMenu/settingsButton", "tap UI/SettingsDialog/moreGamesButton", "tap UI/MoreGamesDialog/shoppieDashButton");
 		Assert.Contains("open url: https://play.google.com/store/apps/details?id=example.dash", printed);
 		TestGame.Run("tap UI/backButton");
 		Assert.Contains("stack: TitleMenu > SettingsDialog\n", Host.Show());
 
-		printed = Printed("tap UI/SettingsDialog/advertisingButton", "tap UI/AdvertisingInformationDialog/privacyPolicyButton");
+		printed = TestGame.Printed("tap UI/SettingsDialog/advertisingButton", "tap UI/AdvertisingInformationDialog/privacyPolicyButton");
 		Assert.Contains("open url: http://www.toycompany.example/privacy-policy", printed);
 		TestGame.Run("tap UI/dialogFade");
 		Assert.Contains("stack: TitleMenu > SettingsDialog\n", Host.Show());
@@ -180,7 +163,7 @@ public class MenuJobsTests
 	public void J34_EventsReachBothServicesWithPlayerContextAndTheDumpOnlyInDebugBuilds()
 	{
 		string save = TestGame.Start(TestGame.Veteran(gems: 100));
-		string printed = Printed("tap UI/coinCounter", "tap UI/BuyDialog/coinsPage/coinOptionButtons0");
+		string printed = TestGame.Printed("tap UI/coinCounter", "tap UI/BuyDialog/coinsPage/coinOptionButtons0");
 		int day = Singleton<Player>.Shared.FirstRunDay;
 		string context = "AccountLevel=0 FirstRunDay=" + day + " DaysSinceFirstRunDay=0";
 		Assert.Contains("analytics: CoinsBought Option=Coins500 GemCost=10 CoinsGained=500 " + context, printed);

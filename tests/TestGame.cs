@@ -21,10 +21,10 @@ public static class TestGame
 		return Path.Combine(Path.GetDirectoryName(here), "..", "data");
 	}
 
-	public static string Start(Dictionary<string, int> saved = null)
+	public static string Start(Dictionary<string, int> saved = null, int seed = 1)
 	{
 		string save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Save(save, saved);
+		Save(save, saved, seed);
 		Host.Start(DataDir(), save);
 		return save;
 	}
@@ -35,9 +35,13 @@ public static class TestGame
 		Host.Start(DataDir(), save);
 	}
 
-	static void Save(string save, Dictionary<string, int> saved)
+	static void Save(string save, Dictionary<string, int> saved, int seed)
 	{
 		Engine.Reset();
+		// Each start sees the same random sequence whatever ran before (a retry passes another seed), and no
+		// camera image left by another test.
+		UnityEngine.Random.InitState(seed);
+		WebCamTexture.SourceFile = null;
 		Directory.CreateDirectory(save);
 		Application.persistentDataPath = save;
 		foreach (KeyValuePair<string, int> pair in saved ?? new Dictionary<string, int>())
@@ -51,5 +55,22 @@ public static class TestGame
 		foreach (string command in commands)
 			output += Host.Execute(command);
 		return output;
+	}
+
+	/// <summary>Runs the commands and returns what the game printed to standard output meanwhile.</summary>
+	public static string Printed(params string[] commands)
+	{
+		TextWriter before = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			Run(commands);
+		}
+		finally
+		{
+			Console.SetOut(before);
+		}
+		return printed.ToString();
 	}
 }
