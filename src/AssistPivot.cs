@@ -48,31 +48,31 @@ public class AssistPivot : MonoBehaviour {
 
 	public void TriggerDrop() {
 		IAssistSpawn spawn = assist as IAssistSpawn;
-		if (assist != null && spawn != null)
+		if (spawn != null)
 			spawn.Spawn(transform);
 	}
 
 	public void BeginMarking() {
 		IAssistMarking marking = assist as IAssistMarking;
-		if (assist != null && marking != null)
+		if (marking != null)
 			marking.BeginMarking(transform);
 	}
 
 	public void EndMarking() {
 		IAssistMarking marking = assist as IAssistMarking;
-		if (assist != null && marking != null)
+		if (marking != null)
 			marking.EndMarking(transform);
 	}
 
 	public void FlushMarked() {
 		IAssistMarking marking = assist as IAssistMarking;
-		if (assist != null && marking != null)
+		if (marking != null)
 			marking.FlushMarked();
 	}
 
 	public void TriggerAction() {
 		IAssistTrigger trigger = assist as IAssistTrigger;
-		if (assist != null && trigger != null)
+		if (trigger != null)
 			trigger.Trigger(transform);
 	}
 
@@ -81,9 +81,8 @@ public class AssistPivot : MonoBehaviour {
 	/// </summary>
 	public void EndAssist() {
 		IAssistManaged managed = assist as IAssistManaged;
-		bool wasRunning = assist != null;
 		assist = null;
-		if (wasRunning && managed != null)
+		if (managed != null)
 			managed.End();
 		gameObject.SetActive(false);
 	}

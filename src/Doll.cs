@@ -42,18 +42,11 @@ public class Doll : MonoBehaviour {
 	/// Sum of the weights of the applied modifiers; appends and removes come in pairs, so it returns to 0.
 	/// </summary>
 	private int sortLift;
-	private int sortLayer;
 	private Material material;
-	private bool isUI;
-	private bool isReadyToAssist;
 	private Color tint = Color.white;
 
 	public ChainStates ChainState { get { return chainState; } }
-	public int SortOrder { get { return sortOrder + sortLift; } }
-	public int SortLayer { get { return sortLayer; } }
 	public Material Material { get { return material; } }
-	public bool IsUI { get { return isUI; } }
-	public bool IsReadyToAssist { get { return isReadyToAssist; } }
 	public Vector2 PortraitOffset { get { return portraitOffset; } }
 	public Rect SpriteBounds { get { return spriteBounds; } }
 
@@ -62,20 +55,22 @@ public class Doll : MonoBehaviour {
 	/// </summary>
 	public Color Tint {
 		get { return tint; }
-		set { tint = value; }
+		set {
+			tint = value;
+			for (int i = 0; i < renderers.Length; i++)
+				renderers[i].color = value;
+		}
 	}
 
 	/// <summary>
 	/// World-space drop setup; runs again on every drop's Start, so it only resets.
 	/// </summary>
 	public void MakeDrop() {
-		isUI = false;
 		transform.localPosition = Vector3.zero;
 		transform.localScale = Vector3.one;
 	}
 
 	public void MakeUI() {
-		isUI = true;
 		ChangeUIMaterial(null);
 	}
 
@@ -91,18 +86,27 @@ public class Doll : MonoBehaviour {
 	/// </summary>
 	public void AppendSortModifier(SortModifier modifier) {
 		sortLift += 1000 << (int)modifier;
+		ApplySortOrder();
 	}
 
 	public void RemoveSortModifier(SortModifier modifier) {
 		sortLift -= 1000 << (int)modifier;
+		ApplySortOrder();
 	}
 
 	public void ChangeAllSortOrders(int order) {
 		sortOrder = order;
+		ApplySortOrder();
+	}
+
+	void ApplySortOrder() {
+		for (int i = 0; i < renderers.Length; i++)
+			renderers[i].sortingOrder = sortOrder + sortLift;
 	}
 
 	public void ChangeAllSortLayers(int sortingLayerId) {
-		sortLayer = sortingLayerId;
+		for (int i = 0; i < renderers.Length; i++)
+			renderers[i].sortingLayerID = sortingLayerId;
 	}
 
 	public void ChangeAllMaterials(Material material) {
@@ -122,7 +126,6 @@ public class Doll : MonoBehaviour {
 	/// Immediate snaps to the pose instead of blending into it.
 	/// </summary>
 	public void ChangeIsReadyToAssist(bool ready, bool immediate = false) {
-		isReadyToAssist = ready;
 		animator.SetBool(ReadyToAssistId, ready);
 		if (immediate)
 			animator.Update(1000f);

@@ -109,7 +109,6 @@ public class NoLivesDialog : Singleton<NoLivesDialog>, BasicButton.IClickHandler
 	/// Null means lives are full.
 	/// </summary>
 	private void OnGrowthTimerTicked(int? secondsRemaining) {
-		int seconds = Mathf.Max(secondsRemaining ?? 0, 0);
-		growthTimerText.text = secondsRemaining.HasValue ? string.Format("{0}:{1:00}", seconds / 60, seconds % 60) : "Full";
+		growthTimerText.text = secondsRemaining.HasValue ? Formatting.FormatLongTimer(Mathf.Max(secondsRemaining.Value, 0), 2) : "Full";
 	}
 }

@@ -11,7 +11,7 @@ public class RectTransformInfo {
 	public Vector2 Pivot;
 	public Vector2 AnchoredPosition;
 	public Vector2 SizeDelta;
-	public Vector3 LocalScale;
+	public Vector3 Scale;
 
 	public RectTransformInfo(RectTransform rectTransform) {
 		AnchorMin = rectTransform.anchorMin;
@@ -19,7 +19,7 @@ public class RectTransformInfo {
 		Pivot = rectTransform.pivot;
 		AnchoredPosition = rectTransform.anchoredPosition;
 		SizeDelta = rectTransform.sizeDelta;
-		LocalScale = rectTransform.localScale;
+		Scale = rectTransform.localScale;
 	}
 
 	/// <summary>
@@ -36,10 +36,6 @@ public class RectTransformInfo {
 		get { return AnchoredPosition + Vector2.Scale(SizeDelta, new Vector2(1f - Pivot.x, 1f - Pivot.y)); }
 	}
 
-	public Vector3 Scale {
-		get { return LocalScale; }
-	}
-
 	/// <summary>
 	/// Moves the target's layout toward this snapshot by t; 1 snaps to it.
 	/// </summary>
@@ -49,6 +45,6 @@ public class RectTransformInfo {
 		target.pivot = Vector2.Lerp(target.pivot, Pivot, t);
 		target.anchoredPosition = Vector2.Lerp(target.anchoredPosition, AnchoredPosition, t);
 		target.sizeDelta = Vector2.Lerp(target.sizeDelta, SizeDelta, t);
-		target.localScale = Vector3.Lerp(target.localScale, LocalScale, t);
+		target.localScale = Vector3.Lerp(target.localScale, Scale, t);
 	}
 }

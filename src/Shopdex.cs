@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The catalogue the game runs on: every character, the recipe groups the collection tabs show,
-/// and the drop groups that fill a run. Built from a ShopdexPrototype, whose names it resolves to
-/// the character assets.
+/// and the drop groups (named in its ShopdexPrototype) that fill a run.
 /// </summary>
 [CreateAssetMenu(fileName = "Shopdex", menuName = "Chef Club/Shopdex")]
 public class Shopdex : ScriptableObject {
@@ -41,25 +40,6 @@ public class Shopdex : ScriptableObject {
 
 	public static void Register(Shopdex shopdex) {
 		main = shopdex;
-	}
-
-	/// <summary>
-	/// Resolves the prototype's character and recipe names through the map; an unknown name
-	/// throws.
-	/// </summary>
-	public static Shopdex Create(ShopdexPrototype prototype, Dictionary<string, Character> charactersByName) {
-		var shopdex = CreateInstance<Shopdex>();
-		shopdex.name = prototype.name;
-		shopdex.prototype = prototype;
-		shopdex.characters = new Character[prototype.Characters.Length];
-		for (int i = 0; i < shopdex.characters.Length; i++) {
-			shopdex.characters[i] = charactersByName[prototype.Characters[i]];
-		}
-		shopdex.recipeGroups = new RecipeGroup[prototype.RecipeGroups.Length];
-		for (int i = 0; i < shopdex.recipeGroups.Length; i++) {
-			shopdex.recipeGroups[i] = RecipeGroup.Create(prototype.RecipeGroups[i], charactersByName);
-		}
-		return shopdex;
 	}
 
 	/** By asset name; null if unknown. */

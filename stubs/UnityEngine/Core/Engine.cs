@@ -17,7 +17,6 @@ namespace UnityEngine {
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static int hold, frame;
 
-		public static event Action<float> Ticked;
 		public static IEnumerable<GameObject> Roots => roots.Where(g => !g.ddol).Concat(roots.Where(g => g.ddol)).ToArray();
 
 		public static void RegisterScene(string name, Action build) => builders[name] = build;
@@ -74,7 +73,6 @@ namespace UnityEngine {
 						if (Send(c, "Start") is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
 					}
 			}
-			Ticked?.Invoke(Time.deltaTime);
 			foreach (var c in live.ToArray()) if (c.m_Started && c.m_Live) Send(c, "Update");
 			foreach (var r in routines.ToArray()) if (!r.done && r.frame != frame && r.Ready) r.Step();
 			foreach (var t in timers.ToArray()) if (Time.time + 1e-5f >= t.at && timers.Remove(t) && t.owner) Send(t.owner, t.method);

@@ -2,16 +2,10 @@
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems {
-	public abstract class AbstractEventData {
-		protected bool m_Used;
-		public virtual bool used => m_Used;
-		public virtual void Use() => m_Used = true;
-		public virtual void Reset() => m_Used = false;
-	}
-
-	public class BaseEventData : AbstractEventData {}
-
-	public class PointerEventData : BaseEventData {
+	public class PointerEventData {
+		public bool used { get; private set; }
+		public void Use() => used = true;
+		public void Reset() => used = false;
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine {
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
 	public struct AnimatorStateInfo {
 		public int fullPathHash { get; internal set; }
 		public int shortNameHash { get; internal set; }
@@ -32,8 +30,6 @@ namespace UnityEngine {
 
 		/// <summary>State name → behaviour whose OnStateUpdate runs while that state plays (host attaches).</summary>
 		public Dictionary<string, StateMachineBehaviour> StateBehaviours = new Dictionary<string, StateMachineBehaviour>();
-		public AnimatorUpdateMode updateMode;
-		public float speed = 1;
 		class Layer { public int hash; public float time; public bool fresh; }
 		[NonSerialized] readonly Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
 		[NonSerialized] readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
@@ -70,7 +66,7 @@ namespace UnityEngine {
 		public void Update(float deltaTime) {
 			foreach (var pair in new List<KeyValuePair<int, Layer>>(layers)) {
 				Layer l = pair.Value;
-				float from = l.time, to = from + deltaTime * speed;
+				float from = l.time, to = from + deltaTime;
 				bool fresh = l.fresh;
 				l.time = to; l.fresh = false;
 				string name = Name(l.hash);
@@ -81,7 +77,7 @@ namespace UnityEngine {
 					b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(pair.Key), pair.Key);
 			}
 		}
-		void Update() => Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+		void Update() => Update(Time.deltaTime);
 
 		void Fire(string ev) {
 			int i = ev.IndexOf(':');

@@ -17,16 +17,13 @@ namespace UnityEngine {
 		public static WebCamDevice[] devices => new[] { new WebCamDevice { name = "Camera", isFrontFacing = false } };
 		Color32[] pixels = new Color32[16 * 16];
 		string loaded; DateTime stamp;
-		public string deviceName { get; set; }
-		public int requestedWidth { get; set; }
-		public int requestedHeight { get; set; }
 		public float requestedFPS { get; set; }
 		public bool isPlaying { get; private set; }
 		public bool didUpdateThisFrame => isPlaying;
 		public int videoRotationAngle => 0;
 		public bool videoVerticallyMirrored => false;
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS) {
-			this.deviceName = deviceName; this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight; this.requestedFPS = requestedFPS;
+			this.requestedFPS = requestedFPS;
 			w = h = 16;
 		}
 		public override int width { get { Load(); return w; } }
@@ -88,10 +85,7 @@ namespace UnityEngine.iOS {
 		public string alertBody { get; set; }
 		public string alertAction { get; set; }
 		public IDictionary userInfo { get; set; } = new Hashtable();
-		public int applicationIconBadgeNumber { get; set; }
-		public bool hasAction { get; set; } = true;
-		public string soundName { get; set; }
-		public override string ToString() => $"{fireDate:yyyy-MM-dd HH:mm:ss} \"{alertBody}\"" + (hasAction && alertAction != null ? $" [{alertAction}]" : "");
+		public override string ToString() => $"{fireDate:yyyy-MM-dd HH:mm:ss} \"{alertBody}\"" + (alertAction != null ? $" [{alertAction}]" : "");
 	}
 
 	/// <summary>Records the scheduled notifications and prints each change to stdout.</summary>
@@ -103,6 +97,5 @@ namespace UnityEngine.iOS {
 		public static void UnregisterForRemoteNotifications() { enabledNotificationTypes = NotificationType.None; Console.WriteLine("notifications unregistered"); }
 		public static void ScheduleLocalNotification(LocalNotification notification) { scheduled.Add(notification); Console.WriteLine("notification scheduled: " + notification); }
 		public static void CancelLocalNotification(LocalNotification notification) { if (scheduled.Remove(notification)) Console.WriteLine("notification cancelled: " + notification); }
-		public static void CancelAllLocalNotifications() { scheduled.Clear(); Console.WriteLine("notifications cancelled: all"); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's 2D physics: colliders answer overlap and raycast queries geometrically; bodies keep velocity and forces, nothing is simulated.
+// Stand-in for UnityEngine's 2D physics: colliders answer overlap and raycast queries geometrically; bodies keep the velocity impulses give them, nothing is simulated.
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +10,6 @@ namespace UnityEngine {
 	public abstract class Collider2D : Behaviour {
 		public Vector2 offset { get; set; }
 		public bool isTrigger { get; set; }
-		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 		// Closest point of this collider to p, in world space (p itself when inside).
 		internal abstract Vector2 Closest(Vector2 p);
 		// Distance along the unit direction d from o at which the ray enters this collider, or -1.
@@ -70,15 +69,10 @@ namespace UnityEngine {
 
 	public class Rigidbody2D : Component {
 		public Vector2 velocity { get; set; }
-		public float mass { get; set; } = 1;
 		public bool isKinematic { get; set; }
-		public Vector2 centerOfMass { get; set; }
-		/// <summary>Continuous forces added since the body was made (nothing integrates them).</summary>
-		public Vector2 totalForce { get; set; }
-		public Vector2 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) {
-			if (isKinematic) return;
-			if (mode == ForceMode2D.Impulse) velocity += force / mass; else totalForce += force;
+		public Vector2 worldCenterOfMass => transform.position;
+		public void AddForce(Vector2 force, ForceMode2D mode) {
+			if (!isKinematic) velocity += force;
 		}
 	}
 
@@ -89,7 +83,6 @@ namespace UnityEngine {
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 

@@ -130,7 +130,6 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public float volume { get; set; } = 1;
 		public float pitch { get; set; } = 1;
 		public float time { get; set; }
@@ -145,13 +144,12 @@ namespace UnityEngine {
 		public bool emissionEnabled = true;
 		public float startLifetime { get; set; } = 5;
 		public int maxParticles { get; set; } = 1000;
-		public int emitted { get; private set; }
 		public MinMaxCurve rateOverTime = new MinMaxCurve(10);
 		public EmissionModule emission => new EmissionModule(this);
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Clear() { emitted = 0; }
-		public void Emit(int count) { emitted += count; }
+		public void Clear() { }
+		public void Emit(int count) { }
 
 		// A handle on the system's emission settings, as in the engine: writes reach the system.
 		public struct EmissionModule {
@@ -162,24 +160,18 @@ namespace UnityEngine {
 		}
 		[Serializable]
 		public struct MinMaxCurve {
-			public float constantMin { get; set; }
 			public float constantMax { get; set; }
-			public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
-			public float constant { get => constantMax; set => constantMin = constantMax = value; }
-			public static implicit operator MinMaxCurve(float f) => new MinMaxCurve(f);
+			public MinMaxCurve(float constant) { constantMax = constant; }
 		}
 	}
 
 	public class Canvas : Behaviour {
 		public bool overrideSorting { get; set; }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
 	}
 
 	public class CanvasGroup : Behaviour {
 		float _alpha = 1; bool _interactable = true;
-		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 		public float alpha { get => _alpha; set { if (_alpha != value) { _alpha = value; Changed(); } } }
 		public bool interactable { get => _interactable; set { if (_interactable != value) { _interactable = value; Changed(); } } }
 		// Tells every component in this subtree that a group above it changed.

@@ -127,6 +127,5 @@ namespace UnityEngine {
 			System.Numerics.Matrix4x4.CreateScale(s.x, s.y, s.z) * System.Numerics.Matrix4x4.CreateFromQuaternion(new System.Numerics.Quaternion(r.x, r.y, r.z, r.w))
 			* System.Numerics.Matrix4x4.CreateTranslation(t.x, t.y, t.z));
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new Matrix4x4(b.M * a.M);
-		public Vector3 MultiplyPoint3x4(Vector3 p) { var r = System.Numerics.Vector3.Transform(new System.Numerics.Vector3(p.x, p.y, p.z), M); return new Vector3(r.X, r.Y, r.Z); }
 	}
 }

@@ -12,13 +12,10 @@ namespace UnityEngine.UI {
 		[SerializeField] protected RectOffset m_Padding = new RectOffset();
 		[SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 		protected DrivenRectTransformTracker m_Tracker;
-		readonly float[] totals = new float[6];
 		bool dirty;
 
 		public RectOffset padding { get => m_Padding; set => SetProperty(ref m_Padding, value); }
 		public TextAnchor childAlignment { get => m_ChildAlignment; set => SetProperty(ref m_ChildAlignment, value); }
-		public float preferredWidth => totals[1];
-		public float preferredHeight => totals[4];
 		protected RectTransform rectTransform => GetComponent<RectTransform>();
 		protected List<RectTransform> rectChildren { get; private set; } = new List<RectTransform>();
 
@@ -43,11 +40,8 @@ namespace UnityEngine.UI {
 
 		List<RectTransform> Children() => GetComponentsInChildren<RectTransform>().Where(c => c.parent == transform).ToList();
 
-		protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis) {
-			totals[axis * 3] = totalMin;
-			totals[axis * 3 + 1] = totalPreferred;
-			totals[axis * 3 + 2] = totalFlexible;
-		}
+		// Nothing here reads the sizes a group reports for itself.
+		protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis) { }
 
 		// Where the children's block starts on an axis: the padding plus the spare room shared out by childAlignment.
 		protected float GetStartOffset(int axis, float requiredSpaceWithoutPadding) {
