@@ -65,8 +65,11 @@ public class ResultsJobsTests
 	public void J15_ResultsPresentScoreCoinsExperienceQuestsAndTheLetter()
 	{
 		Begin(Saved(500, 100, (Apple + "IsOwned", 1), (Apple + "IsScanned", 1), (Player.AccountExperienceKey, 90)), "Team.Selection=apple");
-		Assert.Contains("menu: PostGameMenu", PlayRun(1500, team: true, after: 5));
-		string screen = TestGame.Run("wait 10", "show");
+		string screen = PlayRun(1500, team: true, after: 9);
+		// The presentation takes every touch: its play button shows but is not pressed until it ends.
+		Assert.Contains("button UI/PostGameMenu/primaryPhase/playButton", screen);
+		Assert.StartsWith("menu: PostGameMenu  stack: PostGameMenu\n", TestGame.Run("tap UI/PostGameMenu/primaryPhase/playButton", "show"));
+		screen = TestGame.Run("wait 6", "show");
 		Assert.Contains("menu: MailDialog", screen);
 		Assert.Contains("Welcome to the kitchen!", screen);
 		Player player = Singleton<Player>.Shared;
@@ -85,13 +88,13 @@ public class ResultsJobsTests
 	}
 
 	[Fact]
-	public void J15_TapsSkipThePresentation()
+	public void J15_TouchesAnywhereSkipThePresentation()
 	{
 		Begin(Saved(500, 100, (Apple + "IsOwned", 1), (Apple + "IsScanned", 1), (Player.AccountExperienceKey, 90)), "Team.Selection=apple");
 		PlayRun(1500, team: true, after: 0);
 		float end = Time.unscaledTime;
 		while (!Singleton<MenuController>.Shared.KeyMenu.GetComponent<MailDialog>() && Time.unscaledTime < end + 10)
-			TestGame.Run("tap UI/PostGameMenu");
+			TestGame.Run("drag 320 568 320 568");
 		Assert.True(Time.unscaledTime < end + 5, "the presentation took " + (Time.unscaledTime - end) + " s");
 		Assert.Contains("primaryPhase/scoreText: 1,500", CollectLetters());
 	}

@@ -221,9 +221,11 @@ public class RunJobsTests
 	public void J12_ShakePushesEveryDropThenCoolsDown()
 	{
 		StartRun("apple");
+		Assert.DoesNotContain(" pushed ", Host.Show());
 		TestGame.Run("tap UI/PlayMenu/shakeButton");
 		List<Vector2> pushed = Drops().Select(d => d.Body.velocity).ToList();
 		Assert.All(pushed, v => Assert.True(v.y > 3f));
+		Assert.Equal(Drops().Count, Regex.Matches(Host.Show(), @"^drop .* pushed \(-?\d+\.\d,\d+\.\d\)$", RegexOptions.Multiline).Count);
 		TestGame.Run("tap UI/PlayMenu/shakeButton");
 		Assert.Equal(pushed, Drops().Select(d => d.Body.velocity).ToList());
 		TestGame.Run("wait 3", "tap UI/PlayMenu/shakeButton");
@@ -249,11 +251,15 @@ public class RunJobsTests
 	[Fact]
 	public void J14_PauseStopsTimeResumeGoesOnQuitGoesToTitle()
 	{
-		StartRun("apple");
+		StartRun("apple", ready: () => FindChain(3) != null);
 		float time = Play.PlayTimeRemaining;
 		TestGame.Run("pause", "resume", "wait 2");
 		Assert.StartsWith("menu: PauseDialog", Host.Show());
 		Assert.Equal(time, Play.PlayTimeRemaining);
+		// The dialog covers the board: a drag across a chain reaches the dialog, not the drops.
+		TestGame.Run(Chain(FindChain(3).ToArray()));
+		Assert.Equal(0, Score());
+		Assert.StartsWith("menu: PauseDialog", Host.Show());
 		TestGame.Run("tap UI/PauseDialog/resumeButton", "wait 1");
 		Assert.StartsWith("menu: PlayMenu", Host.Show());
 		Assert.True(Play.PlayTimeRemaining < time);

@@ -137,6 +137,10 @@ public class TeamJobsTests
 		string toggles = "UI/TeamSelectionMenu/boostToggles";
 		TestGame.Run("tap UI/TitleMenu/playButton", "tap " + toggles + "0/button", "tap " + toggles + "3/button");
 		Assert.Equal(800, boosts.TotalCost);
+		// The screen tells a boost that is on from one that is off.
+		string looks = Host.Show();
+		Assert.Contains("look " + toggles + "0/costText: BoostOn", looks);
+		Assert.DoesNotContain("look " + toggles + "1/costText", looks);
 		// 100 coins left over do not cover a third boost: it stays off and its cost flashes.
 		TextMeshProUGUI cost = Host.Find(toggles + "1/costText").GetComponent<TextMeshProUGUI>();
 		Color before = cost.color;
@@ -146,6 +150,7 @@ public class TeamJobsTests
 		// Turning one off frees its coins for another.
 		TestGame.Run("tap " + toggles + "0/button", "tap " + toggles + "1/button");
 		Assert.True(boosts.GetState(BoostNames.MoreCoins));
+		Assert.DoesNotContain("look " + toggles + "0/costText", Host.Show());
 		Assert.Equal(800, boosts.TotalCost);
 		Assert.Contains("coins 900", Host.Show());
 

@@ -8,13 +8,16 @@ namespace UnityEngine.EventSystems {
 		const float DragThreshold = 10f;
 		static PointerEventData press;
 
-		// Down, up and click, each to the nearest handler up from the named object.
+		// Down, up and click, each to the nearest handler up from the named object, or from a capture drawn over it.
 		public static void Tap(GameObject target) {
 			if (target == null || !target.activeInHierarchy) return;
 			Camera cam = Camera.main;
 			Vector3 p = target.transform.position;
 			RaycastResult hit = new RaycastResult { gameObject = target, worldPosition = p, screenPosition = cam != null ? (Vector2)cam.WorldToScreenPoint(p) : default };
-			PointerEventData e = new PointerEventData { position = hit.screenPosition, pressPosition = hit.screenPosition, pointerCurrentRaycast = hit, pointerPressRaycast = hit };
+			PointerEventData e = new PointerEventData { position = hit.screenPosition, pressPosition = hit.screenPosition };
+			RaycastResult top = Cast(e);
+			if (Covers(top.gameObject, target)) { hit = top; target = top.gameObject; }
+			e.pointerCurrentRaycast = e.pointerPressRaycast = hit;
 			e.pointerPress = Send<IPointerDownHandler>(target, e, (h, d) => h.OnPointerDown(d));
 			Send<IPointerUpHandler>(target, e, (h, d) => h.OnPointerUp(d));
 			if (e.eligibleForClick) Send<IPointerClickHandler>(target, e, (h, d) => h.OnPointerClick(d));
@@ -61,16 +64,23 @@ namespace UnityEngine.EventSystems {
 			if (over != null && over != now) Send<IPointerExitHandler>(over, e, (h, d) => h.OnPointerExit(d));
 		}
 
-		// The first hit of all active raycasters, highest priority first.
+		// The first hit of all active raycasters, highest priority first; of equal ones, the one drawn last (on top).
 		static RaycastResult Cast(PointerEventData e) {
 			List<RaycastResult> hits = new List<RaycastResult>();
-			foreach (GameObject root in Engine.Roots.ToList())
-				foreach (BaseRaycaster r in root.transform.GetComponentsInChildren<BaseRaycaster>())
-					if (r.isActiveAndEnabled) r.Raycast(e, hits);
+			foreach (BaseRaycaster r in Engine.Roots.SelectMany(root => root.transform.GetComponentsInChildren<BaseRaycaster>()).Reverse())
+				if (r.isActiveAndEnabled) r.Raycast(e, hits);
 			return e.pointerCurrentRaycast = hits
 				.OrderByDescending(h => h.module != null ? h.module.sortOrderPriority : int.MinValue)
 				.ThenByDescending(h => h.module != null ? h.module.renderOrderPriority : int.MinValue)
 				.ThenByDescending(h => h.depth).ThenBy(h => h.distance).FirstOrDefault();
+		}
+
+		// Whether a capture lies over the target: both under the object that holds the capture, the capture drawn after it.
+		static bool Covers(GameObject capture, GameObject target) {
+			Transform holder = capture != null ? capture.transform.parent : null;
+			for (Transform t = target.transform; holder != null && t != null; t = t.parent)
+				if (t.parent == holder) return t.GetSiblingIndex() < capture.transform.GetSiblingIndex();
+			return false;
 		}
 
 		// Sends to every live handler on the nearest object up the parent chain that has one; returns that object.
