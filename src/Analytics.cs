@@ -183,7 +183,7 @@ public static class Analytics {
                 var name = "BoostUsed";
                 var data = new Dictionary<string, object>();
                 data.Add("BoostName", boostName.ToString());
-                data.Add("CoinCost", boosts.GetState(boostName));
+                data.Add("CoinCost", boosts.GetCoinCost(boostName));
                 Emit(name, data);
             }
         }

@@ -42,11 +42,9 @@ public class Doll : MonoBehaviour {
 	/// Sum of the weights of the applied modifiers; appends and removes come in pairs, so it returns to 0.
 	/// </summary>
 	private int sortLift;
-	private Material material;
 	private Color tint = Color.white;
 
 	public ChainStates ChainState { get { return chainState; } }
-	public Material Material { get { return material; } }
 	public Vector2 PortraitOffset { get { return portraitOffset; } }
 	public Rect SpriteBounds { get { return spriteBounds; } }
 
@@ -110,7 +108,6 @@ public class Doll : MonoBehaviour {
 	}
 
 	public void ChangeAllMaterials(Material material) {
-		this.material = material;
 		for (int i = 0; i < renderers.Length; i++)
 			renderers[i].sharedMaterial = material;
 	}

@@ -162,7 +162,9 @@ public class MenuJobsTests
 	[Fact]
 	public void J34_EventsReachBothServicesWithPlayerContextAndTheDumpOnlyInDebugBuilds()
 	{
-		string save = TestGame.Start(TestGame.Veteran(gems: 100));
+		Dictionary<string, int> saved = TestGame.Veteran(gems: 100);
+		saved[string.Format(CharacterRecord.IsOwnedKeyFormat, "apple")] = 1;
+		string save = TestGame.Start(saved);
 		string printed = TestGame.Printed("tap UI/coinCounter", "tap UI/BuyDialog/coinsPage/coinOptionButtons0");
 		int day = Singleton<Player>.Shared.FirstRunDay;
 		string context = "AccountLevel=0 FirstRunDay=" + day + " DaysSinceFirstRunDay=0";
@@ -181,5 +183,9 @@ public class MenuJobsTests
 			Debug.isDebugBuild = false;
 		}
 		Assert.Equal("{\"name\":\"CoinsBought\",\"data\":{\"Option\":\"Coins500\",\"GemCost\":10,\"CoinsGained\":500,\"AccountLevel\":0,\"FirstRunDay\":" + day + ",\"DaysSinceFirstRunDay\":0}}\r\n", File.ReadAllText(dump));
+
+		// A boost bought for the run is reported with its coin cost.
+		printed = TestGame.Printed("tap UI/backButton", "tap UI/TitleMenu/playButton", "tap UI/TeamSelectionMenu/boostToggles3/button", "tap UI/TeamSelectionMenu/confirmButton");
+		Assert.Contains("analytics: BoostUsed BoostName=MoreTime CoinCost=500 " + context, printed);
 	}
 }

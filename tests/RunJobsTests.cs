@@ -129,10 +129,11 @@ public class RunJobsTests
 		// A drop of the same character that the head cannot link to is passed over; four drops
 		// score 110 per 100 each.
 		Drop far = Drops().FirstOrDefault(d => d.Character == chain[0].Character && !chain.Contains(d) && !Play.CanDropsBridge(chain[1], d));
-		TestGame.Run(Chain(new[] { chain[0], chain[1], far, chain[2], chain[3] }.Where(d => d != null).ToArray()), "wait 1");
+		Assert.NotNull(far);
+		TestGame.Run(Chain(chain[0], chain[1], far, chain[2], chain[3]), "wait 1");
 		Assert.Equal(4 * 110 * 3200 / 10000, Score());
 		Assert.Equal(4, Play.PlayRecord.Chains.LongestChain);
-		Assert.True(far == null || far.IsEligibleForMatching);
+		Assert.True(far.IsEligibleForMatching);
 	}
 
 	[Fact]

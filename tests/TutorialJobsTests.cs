@@ -17,7 +17,8 @@ public class TutorialJobsTests
 				foreach (Drop c in drops)
 					if (a != b && b != c && a != c && a.Character == b.Character && b.Character == c.Character && play.CanDropsBridge(a, b) && play.CanDropsBridge(b, c))
 						return drops.IndexOf(a) + " " + drops.IndexOf(b) + " " + drops.IndexOf(c);
-		return "";
+		Assert.Fail("no three linkable drops of one character on the board");
+		return null;
 	}
 
 	static string Menu() => Host.Show().Split('\n')[0];

@@ -49,7 +49,6 @@ namespace UnityEngine {
 		public void SetBool(int id, bool value) { parameters[id] = value; if (value) Follow(id); }
 		public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
 		public void SetFloat(int id, float value) => parameters[id] = value;
-		public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0;
 		public void SetTrigger(int id) => Follow(id);
 		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 		void Follow(int id) { if (Transitions.TryGetValue(Name(id), out var state)) Play(StringToHash(state), 0, 0); }

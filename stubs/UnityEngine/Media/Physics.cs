@@ -79,9 +79,7 @@ namespace UnityEngine {
 	public struct RaycastHit2D {
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
@@ -117,8 +115,7 @@ namespace UnityEngine {
 			foreach (var c in Collider2D.Live()) {
 				float t = c.Enter(origin, d, max);
 				if (t < 0) continue;
-				Vector2 p = origin + d * t, n = t > 0 && c is CircleCollider2D cc ? (p - cc.Center).normalized : -d;
-				hits.Add(new RaycastHit2D { collider = c, point = p, normal = n, distance = t, fraction = t / max });
+				hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			int count = Math.Min(hits.Count, results.Length);

@@ -11,12 +11,10 @@ namespace UnityEngine {
 			get { if (marked != null) return marked; foreach (var c in Engine.live) if (c is Camera cam && cam.isActiveAndEnabled) return cam; return null; }
 			set => marked = value;
 		}
-		public bool orthographic = true;
-		public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public float orthographicSize = 5, depth, farClipPlane = 1000;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0.02f);
 		public int cullingMask = -1;
 		public RenderTexture targetTexture { get; set; }
-		public float aspect => Screen.width / (float)Screen.height;
 		public void Render() { }
 		float Scale => 2 * orthographicSize / Screen.height;
 		public Vector3 ScreenToWorldPoint(Vector3 p) {
@@ -30,7 +28,7 @@ namespace UnityEngine {
 		public Vector3 WorldToViewportPoint(Vector3 w) { Vector3 s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 	}
 
-	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
+	public class Light : Behaviour { }
 
 	public class Renderer : Component {
 		public bool enabled { get; set; } = true;
@@ -57,19 +55,14 @@ namespace UnityEngine {
 
 	public class Material : Object {
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
 		public Material() { name = "Material"; }
-		public Material(Shader shader) { this.shader = shader; name = "Material"; }
 		public Material(Material source) {
-			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
+			name = source.name; color = source.color; mainTexture = source.mainTexture;
 			floats = new Dictionary<int, float>(source.floats);
 		}
 		public void SetFloat(int id, float value) => floats[id] = value;
-		public void SetFloat(string name, float value) => floats[Shader.PropertyToID(name)] = value;
-		public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0;
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
 	}
 
 	public struct SortingLayer {
@@ -110,8 +103,7 @@ namespace UnityEngine {
 	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 	public class RenderTexture : Texture {
-		public int depth;
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { w = width; h = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { w = width; h = height; }
 	}
 
 	public class Sprite : Object {

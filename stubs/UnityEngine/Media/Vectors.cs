@@ -70,14 +70,6 @@ namespace UnityEngine {
 	}
 
 	[Serializable]
-	public struct Vector4 {
-		public float x, y, z, w;
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
-		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-	}
-
-	[Serializable]
 	public struct Quaternion {
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -97,7 +89,6 @@ namespace UnityEngine {
 			var m = new System.Numerics.Matrix4x4(r.x, r.y, r.z, 0, u.x, u.y, u.z, 0, f.x, f.y, f.z, 0, 0, 0, 0, 1);
 			return Q(System.Numerics.Quaternion.CreateFromRotationMatrix(m));
 		}
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 		public Vector3 eulerAngles {
 			get {
 				Vector3 f = this * Vector3.forward, u = this * Vector3.up;
