@@ -112,7 +112,8 @@ public class MenuJobsTests
 		Assert.False(Singleton<Player>.Shared.AdsEnabled);
 
 		TestGame.Run("tap UI/SettingsDialog/notifications");
-		Assert.True(Notifications.IsFullyRegistered);
+		TestGame.Restart(save);
+		TestGame.Run("tap UI/TitleMenu/settingsButton");
 		Assert.Contains("notifications/onContainer: notifications on", Host.Show());
 	}
 

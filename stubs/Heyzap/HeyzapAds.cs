@@ -13,6 +13,7 @@ namespace Heyzap {
 		public static void Fetch() { available = true; }
 		public static bool IsAvailable() { return available; }
 		public static void SetDisplayListener(AdDisplayListener l) { listener = l; }
+		internal static void Forget() { available = false; listener = null; }
 
 		public static void Show() {
 			if (!available) {

@@ -94,7 +94,7 @@ namespace UnityEngine {
 			foreach (var g in roots.ToArray()) DestroyNow(g);
 			roots.Clear(); live.Clear(); routines.Clear(); timers.Clear(); doomed.Clear(); loads.Clear();
 			hold = 0; frame = 0;
-			Time.Clear(); Input.Clear(); PlayerPrefs.Forget();
+			Time.Clear(); Input.Clear(); PlayerPrefs.Forget(); iOS.NotificationServices.Forget(); Heyzap.HZIncentivizedAd.Forget();
 		}
 
 		internal static MethodInfo Find(Type type, string name, int argc) {

@@ -88,13 +88,17 @@ namespace UnityEngine.iOS {
 		public override string ToString() => $"{fireDate:yyyy-MM-dd HH:mm:ss} \"{alertBody}\"" + (alertAction != null ? $" [{alertAction}]" : "");
 	}
 
-	/// <summary>Records the scheduled notifications and prints each change to stdout.</summary>
+	/// <summary>Records the scheduled notifications and prints each change to stdout; the registered types are kept in notifications.txt in the save folder, as the phone keeps its permission.</summary>
 	public static class NotificationServices {
 		static readonly List<LocalNotification> scheduled = new List<LocalNotification>();
+		static NotificationType? enabled;
+		static string FilePath => Path.Combine(Application.persistentDataPath, "notifications.txt");
 		public static List<LocalNotification> scheduledLocalNotifications => new List<LocalNotification>(scheduled);
-		public static NotificationType enabledNotificationTypes { get; private set; }
-		public static void RegisterForNotifications(NotificationType types) { enabledNotificationTypes = types; Console.WriteLine("notifications registered: " + types); }
-		public static void UnregisterForRemoteNotifications() { enabledNotificationTypes = NotificationType.None; Console.WriteLine("notifications unregistered"); }
+		public static NotificationType enabledNotificationTypes => enabled ??= File.Exists(FilePath) ? Enum.Parse<NotificationType>(File.ReadAllText(FilePath)) : NotificationType.None;
+		public static void RegisterForNotifications(NotificationType types) { Keep(types); Console.WriteLine("notifications registered: " + types); }
+		public static void UnregisterForRemoteNotifications() { Keep(NotificationType.None); Console.WriteLine("notifications unregistered"); }
+		static void Keep(NotificationType types) => File.WriteAllText(FilePath, (enabled = types).ToString());
+		internal static void Forget() { enabled = null; scheduled.Clear(); }
 		public static void ScheduleLocalNotification(LocalNotification notification) { scheduled.Add(notification); Console.WriteLine("notification scheduled: " + notification); }
 		public static void CancelLocalNotification(LocalNotification notification) { if (scheduled.Remove(notification)) Console.WriteLine("notification cancelled: " + notification); }
 	}
