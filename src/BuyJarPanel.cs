@@ -60,8 +60,8 @@ public class BuyJarPanel : MonoBehaviour, BasicButton.IClickHandler
     }
 
     /// <summary>
-    /// Counts every character of the option's rarities and how many are owned, e.g. 3 of 12 shows
-    /// "3/12". Call again after a purchase to refresh.
+    /// Counts the characters of the option's rarities that a jar can give and how many are owned,
+    /// e.g. 3 of 12 shows "3/12". Call again after a purchase to refresh.
     /// </summary>
     public void UpdateProgress()
     {                

@@ -57,10 +57,11 @@ public class Shopdex : ScriptableObject {
 		return null;
 	}
 
+	/** The characters of that rarity a jar can give: recipe-only ones come only from their recipes. */
 	public Character[] GetCharactersWithRarity(Rarity rarity) {
 		var found = new List<Character>();
 		for (int i = 0; i < characters.Length; i++) {
-			if (characters[i].Rarity == rarity) found.Add(characters[i]);
+			if (characters[i].Rarity == rarity && characters[i].Availability != CharacterAvailabilities.RecipeOnly) found.Add(characters[i]);
 		}
 		return found.ToArray();
 	}

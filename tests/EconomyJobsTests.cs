@@ -53,7 +53,7 @@ public class EconomyJobsTests
 	public void J19_DuplicatesPayTheirRarityCoinsAndRaiseTheWeightTowardTheUnownedUntilANewOne()
 	{
 		Dictionary<string, int> saved = TestGame.Veteran(coins: 1000, gems: 90);
-		foreach (string id in new[] { "apple", "berry", "cookie", "donut" })
+		foreach (string id in new[] { "apple", "berry", "cookie", "donut", "eclair", "fig", "grape" })
 			saved["Character." + id + ".IsOwned"] = 1;
 		saved[Market.JarsSinceLastUnlockKey] = 5;
 		string save = TestGame.Start(saved);
@@ -73,9 +73,13 @@ public class EconomyJobsTests
 		TestGame.Restart(save);
 		Assert.Equal(9, Singleton<Market>.Shared.NotOwnedUnjarWeighting);
 
-		// Nothing of the epic jar's rarities is owned, so it gives a new one paid in gems.
-		TestGame.Run("tap UI/leftFooterButton", "tap UI/BuyDialog/jarsPage/jarPanels2/buyButton", "tap UI/UnjarDialog/jar", "wait 3");
+		// Of the epic jar's characters only honey is not owned: sundae comes only from its recipe, so the
+		// panel does not count it and the jar gives honey, paid in gems.
+		TestGame.Run("tap UI/leftFooterButton");
+		Assert.Contains("text UI/BuyDialog/jarsPage/jarPanels2/progressText: 3/4", Host.Show());
+		TestGame.Run("tap UI/BuyDialog/jarsPage/jarPanels2/buyButton", "tap UI/UnjarDialog/jar", "wait 3");
 		string fresh = Host.Show();
+		Assert.Contains("text UI/UnjarDialog/panel/nameText: Honey Hex", fresh);
 		Assert.Contains("New friend!", fresh);
 		Assert.Contains("coins 50  gems 0", fresh);
 		Assert.Equal(3, Singleton<Market>.Shared.NotOwnedUnjarWeighting);
@@ -129,7 +133,7 @@ public class EconomyJobsTests
 		try
 		{
 			TestGame.Start(TestGame.Veteran(gems: 5));
-			TestGame.Run("tap UI/gemCounter", "tap UI/BuyDialog/gemsPage/gemOptionButtons1");
+			Assert.Contains("purchase declined: gems110", TestGame.Printed("tap UI/gemCounter", "tap UI/BuyDialog/gemsPage/gemOptionButtons1"));
 		}
 		finally
 		{

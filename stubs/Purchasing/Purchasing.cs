@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP: a local store that knows the configured products and declines every purchase unless a test sets ApprovePurchases.
+// Stand-in for Unity IAP: a local store that knows the configured products and declines every purchase unless a test sets ApprovePurchases; it prints its answer.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -123,8 +123,10 @@ namespace UnityEngine.Purchasing {
 				if (product == null) {
 					listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, productId, ProductType.Consumable), null), PurchaseFailureReason.ProductUnavailable);
 				} else if (!StandardPurchasingModule.ApprovePurchases) {
+					Console.WriteLine("purchase declined: " + product.definition.storeSpecificId);
 					listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 				} else {
+					Console.WriteLine("purchase approved: " + product.definition.storeSpecificId);
 					product.transactionID = "local-" + (++transactions);
 					listener.ProcessPurchase(new PurchaseEventArgs(product));
 				}
