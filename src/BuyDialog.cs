@@ -3,7 +3,7 @@ using TMPro;
 
 /// <summary>
 /// The shop: coins for gems, gems for money through the store, and jars. A trade the player cannot
-/// afford turns to the page of the currency that was short.
+/// afford turns to the page of the currency that was short, where the tutorial lets pages switch.
 /// </summary>
 [RequireComponent(typeof(Menu))]
 public class BuyDialog : Singleton<BuyDialog>, BasicButton.IClickHandler, IMenuListener, BuyJarPanel.IAttemptBuyHandler {
@@ -95,7 +95,7 @@ public class BuyDialog : Singleton<BuyDialog>, BasicButton.IClickHandler, IMenuL
 			// Shown first: the result starts coroutines, which need the dialog active.
 			Singleton<MenuController>.Shared.Show(Singleton<UnjarDialog>.Shared);
 			Singleton<UnjarDialog>.Shared.ChangeResult(result, source.Option);
-		} else {
+		} else if (Tutorial.State.NavigationMode == Tutorial.NavigationModes.Normal) {
 			ShowPage(source.Option.Cost.Currency == Currencies.Gems ? Pages.Gems : Pages.Coins);
 		}
 		return true;

@@ -189,12 +189,14 @@ public class MailDialog
 	}
 
 	/// <summary>
-	/// Back behaves like pressing complete, so leaving the dialog still pays the reward.
+	/// Back behaves like pressing complete, so leaving the dialog still pays the reward and counts
+	/// the tutorial step.
 	/// </summary>
 	public void OnBackClicked() {
 		if(isCompleting) {
 			return;
 		}
+		Tutorial.Shared.IncrementFTUProgress();
 		StartCoroutine("Complete");
 	}
 }

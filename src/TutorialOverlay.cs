@@ -11,8 +11,12 @@ public class TutorialOverlay : Singleton<TutorialOverlay>, BasicButton.IClickHan
 
 	Tutorial.Step shownStep;
 
+	/// <summary>
+	/// Also true while the step's message waits for Update to open it, so play waits from the
+	/// step's start.
+	/// </summary>
 	public bool IsDialogOpen {
-		get { return dialog.activeSelf; }
+		get { return dialog.activeSelf || (Tutorial.State != shownStep && !string.IsNullOrEmpty(Tutorial.State.Message)); }
 	}
 
 	protected void Awake() {

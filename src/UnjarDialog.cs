@@ -61,6 +61,8 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
             return;
         }
 
+        // Counts the tutorial step as the close button does.
+        Singleton<Tutorial>.Shared.IncrementFTUProgress();
         Finish();
     }
 

@@ -97,4 +97,30 @@ public class TutorialJobsTests
 		Assert.True(Regex.Matches(screen, @"\ndrop \d+ ").Count > 20);
 		Assert.Equal(3, UnityEngine.PlayerPrefs.GetInt(Tutorial.FTUProgressKey));
 	}
+
+	[Fact]
+	public void J36_LetterOrRevealClosedByBackOrQuitAtTheLetterStillEndTheTutorialWithOneJar()
+	{
+		// The message holds the start countdown until it is closed.
+		StartFresh();
+		TestGame.Run("tap UI/TitleMenu/playButton", "wait 2");
+		Assert.DoesNotContain("countdownView/countdownText", Host.Show());
+		TestGame.Run("tap UI/TutorialOverlay/dialog/closeButton", "wait 1.5");
+		Assert.Contains("countdownView/countdownText: 2", Host.Show());
+
+		// The letter closed by back counts as Collect: the jar's tap ends the tutorial.
+		TestGame.Run("wait 70", "key Escape", "wait 3", "tap UI/leftFooterButton", "tap UI/BuyDialog/jarsPage/jarPanels0/buyButton", "wait 2", "tap UI/UnjarDialog/jar", "wait 3");
+		Assert.Equal(Tutorial.NavigationModes.Normal, Tutorial.State.NavigationMode);
+
+		// Quit at the letter: a jar short of gems keeps the locked shop on the jars, and the reveal
+		// closed by back ends the tutorial.
+		string save = StartFresh();
+		TestGame.Run("tap UI/TitleMenu/playButton", "tap UI/TutorialOverlay/dialog/closeButton", "wait 70");
+		Assert.StartsWith("menu: MailDialog", Menu());
+		TestGame.Restart(save);
+		TestGame.Run("tap UI/leftFooterButton", "tap UI/BuyDialog/jarsPage/jarPanels1/buyButton");
+		Assert.Contains("jarsPage/jarPanels0/buyButton", Host.Show());
+		TestGame.Run("tap UI/BuyDialog/jarsPage/jarPanels0/buyButton", "wait 2", "tap UI/UnjarDialog/jar", "wait 3", "key Escape", "wait 3", "tap UI/backButton", "wait 1", "tap UI/TitleMenu/settingsButton");
+		Assert.StartsWith("menu: SettingsDialog", Menu());
+	}
 }
