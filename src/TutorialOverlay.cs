@@ -12,11 +12,18 @@ public class TutorialOverlay : Singleton<TutorialOverlay>, BasicButton.IClickHan
 	Tutorial.Step shownStep;
 
 	/// <summary>
+	/// The current step has a message not yet shown.
+	/// </summary>
+	bool IsMessageWaiting {
+		get { return Tutorial.State != shownStep && !string.IsNullOrEmpty(Tutorial.State.Message); }
+	}
+
+	/// <summary>
 	/// Also true while the step's message waits for Update to open it, so play waits from the
 	/// step's start.
 	/// </summary>
 	public bool IsDialogOpen {
-		get { return dialog.activeSelf || (Tutorial.State != shownStep && !string.IsNullOrEmpty(Tutorial.State.Message)); }
+		get { return dialog.activeSelf || IsMessageWaiting; }
 	}
 
 	protected void Awake() {
@@ -25,10 +32,9 @@ public class TutorialOverlay : Singleton<TutorialOverlay>, BasicButton.IClickHan
 	}
 
 	protected void Update() {
-		var step = Tutorial.State;
-		if (step != shownStep && !string.IsNullOrEmpty(step.Message) && Singleton<Game>.Shared.State == Game.States.Playing) {
-			shownStep = step;
-			messageText.text = step.Message;
+		if (IsMessageWaiting && Singleton<Game>.Shared.State == Game.States.Playing) {
+			shownStep = Tutorial.State;
+			messageText.text = shownStep.Message;
 			dialog.SetActive(true);
 		}
 	}
