@@ -36,11 +36,12 @@ public class ChainHighlighter : MonoBehaviour
     float highlightChainTime;
 
     /// <summary>
-    /// characterOverride is never stored, so the search always picks from the character field. A
+    /// characterOverride fixes the character searched for; null picks a random drop's on each try. A
     /// durationOverride of exactly -1 means the serialized searchDuration is used.
     /// </summary>
     public void BeginSearching(Character characterOverride = null, float durationOverride = -1)
     {
+        character = characterOverride;
         duration = (durationOverride != -1) ? durationOverride : searchDuration;
         this.enabled = true;
     }

@@ -238,7 +238,7 @@ public class DropConsumeEffect : MonoBehaviour
     {
         if (drops.Length <= 1)
         {
-            return 0.0f;
+            return -(Time.time - (initialiseTime + delayBase));
         }
 
         return delayRange * dropId / (drops.Length - 1) - (Time.time - (initialiseTime + delayBase));

@@ -25,8 +25,8 @@ public class DropSpawn : MonoBehaviour
 
     public Vector2 GetConsistentSpawnPosition(int index, int count)
     {
-        // Spaces points evenly across the width. A count of 1 gives a division by zero.
-        float tween = (float)index / (float)(count - 1);
+        // Spaces points evenly across the width. A count of 1 gives the centre.
+        float tween = count > 1 ? (float)index / (float)(count - 1) : 0.5f;
         float halfWidth = size.x * 0.5f;
 
         return transform.TransformPoint(new Vector2(

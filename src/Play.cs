@@ -235,7 +235,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 			for (int i = 0; i < this.teamMembers.Length; i++) {
 				TeamMember teamMember = this.teamMembers[i];
 
-				if (teamMember.Assist.IsRunning) {
+				if (teamMember.Assist && teamMember.Assist.IsRunning) {
 					return true;
 				}
 			}
@@ -249,7 +249,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 			for (int i = 0; i < this.teamMembers.Length; i++) {
 				TeamMember teamMember = this.teamMembers[i];
 
-				if (teamMember.Assist.PausesTime && teamMember.Assist.IsRunning) {
+				if (teamMember.Assist && teamMember.Assist.PausesTime && teamMember.Assist.IsRunning) {
 					return true;
 				}
 			}
@@ -402,8 +402,6 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 
 	void IPointerUpHandler.OnPointerUp(PointerEventData eventData) {
 		if (this.state != States.Running)
-			return;
-		if (!this.IsInteractable)
 			return;
 		if (eventData.pointerId != this.chainPointerId)
 			return;
@@ -721,7 +719,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 
 				// After a launch that brings the count to the limit, the leftover timer is cleared
 				// so the next drop waits a full period.
-				if (dropLimit >= this.drops.Count) {
+				if (this.drops.Count >= dropLimit) {
 					// this prevents constant occurrence of the last drop within the partition
 					this.dropTimer = 0f;
 					break;
@@ -882,7 +880,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 			TeamMember teamMember = this.teamMembers[i];
 			Assist assist = teamMember.Assist;
 			// Running assists are ended before their objects are destroyed.
-			if (assist.IsRunning)
+			if (assist && assist.IsRunning)
 				assist.End();
 			if (assist)
 				Destroy(assist.gameObject);
@@ -1083,8 +1081,8 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 	public bool CanDropsBridge(Drop drop0, Drop drop1) {
 		for (int j = 0; j < drop0.CircleColliders.Length; j++) {
 			CircleCollider2D circle0 = drop0.CircleColliders[j];
-			for (int i = 0; i < drop0.CircleColliders.Length; i++) {
-				CircleCollider2D circle1 = drop0.CircleColliders[i];
+			for (int i = 0; i < drop1.CircleColliders.Length; i++) {
+				CircleCollider2D circle1 = drop1.CircleColliders[i];
 
 
 				Vector2 circle0Center = drop0.Transform.TransformPoint(circle0.offset);

@@ -144,7 +144,7 @@ public class ScoreCounter : MonoBehaviour
 
 	private Color SetAlpha (Color color, float a)
 	{
-		return new Color (color.r, color.g, color.b, color.a * a);
+		return new Color (color.r, color.g, color.b, a);
 	}
 
 	private float GetDuration (AnimationCurve curve)

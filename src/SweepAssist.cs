@@ -123,7 +123,7 @@ public class SweepAssist :
             // Only the entries appended by this shape are considered for marking.
             for (int t = touchedAlready; t < touchedDrops.Count; t++) {
                 // Enforce maximum
-                if (markedDrops.Count > maxCount) {
+                if (markedDrops.Count >= maxCount) {
                     continue;
                 }
                 

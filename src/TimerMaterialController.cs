@@ -37,6 +37,7 @@ public class TimerMaterialController : MonoBehaviour
 		// A new copy on each enable. OnDisable destroys it, so copies do not pile up.
 		this.material = new Material (this.original);
 		this.material.SetFloat (ProgressId, this.progress);
+		this.graphic.material = this.material;
 	}
 
 	protected void OnDisable ()
@@ -46,6 +47,7 @@ public class TimerMaterialController : MonoBehaviour
 			this.material = null;
 		}
 
+		this.graphic.material = this.original;
 		this.original = null;
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class RunJobsTests
@@ -104,7 +105,11 @@ public class RunJobsTests
 
 		TestGame.Run("wait 2");
 		Assert.Contains("countdownView/countdownText: GO!", Host.Show());
-		TestGame.Run(Chain(FindChain(3).ToArray()), "wait 1");
+		TestGame.Run(Chain(FindChain(3).ToArray()), "wait 0.33");
+		// The gain's "+N" label eases out over the second half of its half-second life.
+		TMPro.TextMeshProUGUI label = Host.Find("UI/PlayMenu/scoreCounter").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.text.StartsWith("+"));
+		Assert.InRange(label.color.a, 0.5f, 0.7f);
+		TestGame.Run("wait 0.67");
 		// Three drops at 100 per 100 each, times the team's 10 + 10 + 12 points per pop.
 		Assert.Equal(3 * 100 * 3200 / 10000, Score());
 		Assert.Equal(3, Play.PlayRecord.Chains.DropsMatched);
@@ -237,7 +242,13 @@ public class RunJobsTests
 	public void J13_TimeUpOffersContinueOnceAcceptingAddsTime()
 	{
 		StartRun("apple");
-		TestGame.Run("wait 62");
+		// A drop pressed and held as the time runs out holds the finish until it is let go.
+		Vector2 held = Camera.main.WorldToScreenPoint(FindChain(1)[0].transform.position);
+		EventSystem.PointerDown(held);
+		TestGame.Run("wait 64");
+		Assert.StartsWith("menu: PlayMenu", Host.Show());
+		EventSystem.PointerUp(held);
+		TestGame.Run("wait 3");
 		Assert.StartsWith("menu: ContinueDialog", Host.Show());
 		Assert.Equal(Play.States.Running, Play.State);
 		TestGame.Run("tap UI/ContinueDialog/acceptButton", "wait 2");
