@@ -73,7 +73,9 @@ public class BasicButton
 		}
 	}
 
-	protected void OnDisabled() {
+	protected override void OnDisable() {
+		base.OnDisable();
+
 		if(pointerId.HasValue) {
 			pointerId = null;
 			OnReleased(true);

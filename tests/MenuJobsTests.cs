@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.iOS;
 using Xunit;
 
@@ -37,6 +38,18 @@ public class MenuJobsTests
 		screen = Host.Show();
 		Assert.Contains("stack: TitleMenu > CollectionDialog\n", screen);
 		Assert.Contains("button UI/rightFooterButton (Scan)", screen);
+	}
+
+	[Fact]
+	public void J02_AFadeHeldWhileBackClosesItsDialogComesBackUnpressed()
+	{
+		TestGame.Start(TestGame.Veteran());
+		TestGame.Run("tap UI/TitleMenu/settingsButton");
+		EventSystem.PointerDown(new Vector2(320, 568));
+		TestGame.Run("key Escape");
+		EventSystem.PointerUp(new Vector2(320, 568));
+		TestGame.Run("tap UI/TitleMenu/settingsButton");
+		Assert.Equal(Vector3.one, Host.Find("UI/dialogFade").GetComponent<BasicButton>().BumpTarget.localScale);
 	}
 
 	[Fact]
