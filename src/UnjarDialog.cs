@@ -43,6 +43,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
 
     private int gemCount;
     private int coinCount;
+    private bool isFinishing;
 
     void IMenuListener.OnBegan() {}
 
@@ -55,8 +56,8 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
     void IMenuListener.OnResumed() {}
 
     void IMenuListener.OnBackClicked() {
-        // Closing is blocked while coins or gems are still flying, so the dialog cannot hide
-        // mid-animation.
+        // Closing is blocked while the close sequence runs, coins or gems flying or waiting to
+        // hide, so it cannot start twice.
         if (IsAnimationRunning) {
             return;
         }
@@ -83,7 +84,8 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
         return false;
     }
 
-    public bool IsAnimationRunning => CancelablePromise.IsRunning(coinPromise)
+    public bool IsAnimationRunning => isFinishing
+                                      || CancelablePromise.IsRunning(coinPromise)
                                       || CancelablePromise.IsRunning(gemPromise);
 
     protected void Awake() {
@@ -139,6 +141,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
         if (result.Received.Currency == Currencies.Coins) {
             coinCount = result.Received.Count;
         }
+        isFinishing = false;
 
         // Cancels any pending pop sequence from a previous result before fading in again;
         // coroutines started by name can be stopped by name.
@@ -210,6 +213,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
     }
 
     private void Finish() {
+        isFinishing = true;
         StartCoroutine(FinishIE());
     }
 

@@ -69,7 +69,10 @@ public class EconomyJobsTests
 		Assert.Contains("Already in your team", duplicate);
 		Assert.Contains("coins 50  gems 90", duplicate);
 		Assert.Equal(9, market.NotOwnedUnjarWeighting);
-		TestGame.Run("tap UI/UnjarDialog/panel/closeButton", "wait 3");
+		// Its coins have flown: a second close while the dialog waits to hide flies none again.
+		TestGame.Run("tap UI/UnjarDialog/panel/closeButton", "wait 1.7", "tap UI/UnjarDialog/panel/closeButton");
+		Assert.Null(Host.Find("UI/CoinStorm(Clone)"));
+		TestGame.Run("wait 3");
 		TestGame.Restart(save);
 		Assert.Equal(9, Singleton<Market>.Shared.NotOwnedUnjarWeighting);
 
