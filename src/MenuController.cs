@@ -388,8 +388,11 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
       gemCounter.AnimateTo(Singleton<Player>.Shared.Gems, economyAnimationDuration).DidEnd(lambda);
     }
     
-    // If both counters already match the player, nothing increments waits and the promise is never
-    // raised.
+    // If both counters already match the player, nothing is to wait for and the promise ends now.
+    if (waits == 0)
+    {
+      promise.RaiseDidEnd();
+    }
     return promise;
   }
 }
