@@ -108,6 +108,7 @@ public abstract class NumericCounter : MonoBehaviour
     {
         if (warnIndex != index)
         {
+            promise.RaiseDidEnd();
             yield break;
         }
 
@@ -115,6 +116,8 @@ public abstract class NumericCounter : MonoBehaviour
         {
             yield return StartCoroutine(Flash(warnFlashColor, warnFlashDuration));
         }
+
+        promise.RaiseDidEnd();
     }
 
     IEnumerator RollNumberTo(int startValue, int targetValue, float duration)
