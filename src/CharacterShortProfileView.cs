@@ -18,6 +18,15 @@ public class CharacterShortProfileView : MonoBehaviour
     {
         teamMemberView = GetComponent<TeamMemberView>();
     }
+
+    protected void OnDestroy()
+    {
+        // The record outlives this view, so the handler leaves with it.
+        if (this.record)
+        {
+            this.record.BecameOwned -= OnBecameOwned;
+        }
+    }
     
     CharacterRecord record = null;
     public void ChangeCharacter(Character character)
