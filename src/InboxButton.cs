@@ -10,11 +10,16 @@ public class InboxButton : BasicButton {
 
 	protected override void Start() {
 		// The badge shows the current count on start. Handlers are added to static events and
-		// never removed, so they outlive this object.
+		// removed when this object is destroyed.
 		UpdateMailCount(Player.Shared.MailCount);
 
 		Player.ReceivedMail += OnReceivedMail;
 		Player.ConsumedMail += OnConsumedMail;
+	}
+
+	protected void OnDestroy() {
+		Player.ReceivedMail -= OnReceivedMail;
+		Player.ConsumedMail -= OnConsumedMail;
 	}
 
 	private void OnReceivedMail() {
