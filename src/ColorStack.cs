@@ -64,6 +64,7 @@ public class ColorStack : MonoBehaviour
 
             instance.State = false;
             instance.StateChangeTime = Time.unscaledTime;
+            instance.StateChangeDuration = duration;
         }
     }
 
