@@ -135,8 +135,8 @@ public class NativeWebCamStream : WebCamStream
                         lastWidth = webCamTexture.width;
                         lastHeight = webCamTexture.height;
                         lastIsBackFacing = isBackFacing;
-                        lastRotation = webCamTexture.videoRotationAngle;
-                        lastVerticalMirror = webCamTexture.videoVerticallyMirrored;
+                        lastRotation = rotation;
+                        lastVerticalMirror = verticalMirror;
 
                         Debug.LogFormat(this, "Web cam texture became {0}x{1}@{2} (videoRotationAngle={3}, videoVerticallyMirrored={4})",
                                 width, height, webCamTexture.requestedFPS, rotation, verticalMirror);
