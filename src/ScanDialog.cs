@@ -129,7 +129,7 @@ public class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandler, IMen
                 }
 
                 // Autoplay the first time we can stream a picture in this run
-                if (previewImage.texture != null && previewImage.texture.width >= 16 && !didStartTutorial)
+                if (previewImage.texture != null && previewImage.texture.width > 16 && !didStartTutorial)
                 {
                         didStartTutorial = true;
                         if (!didPlayTutorial)
