@@ -55,9 +55,6 @@ public class BadgeSlam : MonoBehaviour {
 			}
 			transform.localScale = Vector3.one * Mathf.Lerp(zoomScale, 1.0f, timer / zoomDuration);
 			transform.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Lerp(zoomRotation, 0.0f, timer / zoomDuration));
-			// Timer is advanced both before and after the yield, so the slam takes about half of
-			// zoomDuration in real time.
-			timer += Time.unscaledDeltaTime;
 			yield return null;
 			timer += Time.unscaledDeltaTime;
 		}
