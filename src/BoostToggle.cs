@@ -91,6 +91,7 @@ public class BoostToggle :
         bool state = Boosts.Shared.GetState(this.boostName);
 
         this.backgroundImage.sprite = state ? this.onSprite : this.offSprite;
+        this.descriptionText.color = state ? this.onDescriptionColor : this.offDescriptionColor;
         this.costText.fontMaterial = 
             state ? this.onCostMaterial : this.offCostMaterial;
         this.costText.color = this.costBaseColor;
