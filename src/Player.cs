@@ -190,15 +190,15 @@ public class Player : Singleton<Player>
 		using (var save = Persistence.BeginSave())
 		{
 			// Order matters: slots read accountLevelIndex before AwakeAccountLevel loads it, and
-			// mail must be loaded before level-up or cap mail is appended. Characters need Shopdex
-			// registered first.
+			// mail must be loaded before level-up or cap mail is appended, and coins, gems and lives
+			// before an offline level-up pays its reward. Characters need Shopdex registered first.
 			AwakeAB(save);
 			AwakeSlots(save);
 			AwakeMail(save);
-			AwakeAccountLevel(save);
 			AwakeCoins();
 			AwakeGems();
 			AwakeLives(save);
+			AwakeAccountLevel(save);
 			AwakeBestScores(save);
 			AwakeQuests(save);
 			AwakeCharacters(save);

@@ -150,6 +150,13 @@ public class ResultsJobsTests
 	}
 
 	[Fact]
+	public void J17_ALevelReachedOfflinePaysItsRewardOnTheSavedGems()
+	{
+		TestGame.Start(Saved(0, 30, (Player.AccountExperienceKey, 150)));
+		Assert.Contains("gems 32  lives 5  level 2", Host.Show());
+	}
+
+	[Fact]
 	public void J18_MemberReachesItsCapThenTheProfileRaisesItForCoins()
 	{
 		string save = Begin(Saved(0, 0, (Apple + "IsOwned", 1), (Apple + "LevelIndex", 8)), "Team.Selection=apple");
