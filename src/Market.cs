@@ -35,7 +35,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
 
         private bool isAvailable;
 
-        private int currencyCost;
+        private long currencyCost;
 
         private string localizedTitle;
 
@@ -70,7 +70,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
             get { return isAvailable; }
         }
 
-        public int CurrencyCost
+        public long CurrencyCost
         {
             get { return currencyCost; }
         }
@@ -103,7 +103,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
             localizedCost = string.Empty;
         }
 
-        public void MakeAvailable(int currencyCost, string localizedTitle, string localizedDescription, string localizedCost)
+        public void MakeAvailable(long currencyCost, string localizedTitle, string localizedDescription, string localizedCost)
         {
             isAvailable = true;
             this.currencyCost = currencyCost;
@@ -398,7 +398,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
             {
                 Debug.LogFormat(this, "Gem buy option {0} has matched to purchase {1}", option.InternalId, product.definition.storeSpecificId);
                 var metadata = product.metadata;
-                option.MakeAvailable((int)(metadata.localizedPrice * 10000), metadata.localizedTitle, metadata.localizedDescription, metadata.localizedPriceString);
+                option.MakeAvailable((long)(metadata.localizedPrice * 10000), metadata.localizedTitle, metadata.localizedDescription, metadata.localizedPriceString);
             }
         }
 

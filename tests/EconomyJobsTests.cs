@@ -165,6 +165,14 @@ public class EconomyJobsTests
 	}
 
 	[Fact]
+	public void J28_AStoreInACurrencyOfLargeNumbersOffersEveryPack()
+	{
+		TestGame.Start(TestGame.Veteran(gems: 5), data: TestGame.DataPricedAt("{\"gems_small\": 15000, \"gems_medium\": 75000, \"gems_large\": 299000}"));
+		Assert.Contains("600 gems for $299000", TestGame.Run("tap UI/gemCounter", "show"));
+		Assert.Contains("purchase declined: gems110", TestGame.Printed("tap UI/BuyDialog/gemsPage/gemOptionButtons1"));
+	}
+
+	[Fact]
 	public void J29_AWatchedAdGivesALifeOnceWithTimeAndMusicHeldWhileItShows()
 	{
 		Dictionary<string, int> saved = TestGame.Veteran(gems: 20);

@@ -21,12 +21,26 @@ public static class TestGame
 		return Path.Combine(Path.GetDirectoryName(here), "..", "data");
 	}
 
-	public static string Start(Dictionary<string, int> saved = null, int seed = 1)
+	public static string Start(Dictionary<string, int> saved = null, int seed = 1, string data = null)
 	{
 		string save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Save(save, saved, seed);
-		Host.Start(DataDir(), save);
+		Host.Start(data ?? DataDir(), save);
 		return save;
+	}
+
+	/// <summary>A copy of data/ whose store asks the given prices (in the form of prices.json).</summary>
+	public static string DataPricedAt(string prices)
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "data");
+		foreach (string file in Directory.GetFiles(DataDir(), "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(data, Path.GetRelativePath(DataDir(), file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		File.WriteAllText(Path.Combine(data, "prices.json"), prices);
+		return data;
 	}
 
 	/// <summary>Quits and starts again on the same save folder.</summary>
