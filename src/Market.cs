@@ -373,8 +373,8 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
             option.MakeUnavailable();
         }
 
-        ChangeState(States.NotLoaded);
         initFailureReason = error;
+        ChangeState(States.NotLoaded);
     }
 
     void Purchasing.IStoreListener.OnInitialized(Purchasing.IStoreController storeController, Purchasing.IExtensionProvider storeExtensions)
@@ -526,7 +526,7 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
                 return new EconomyTradeResult
                 {
                     Paid = new EconomyAmount(Currencies.Gems, option.GemCost),
-                    Received = new EconomyAmount(Currencies.Coins, option.LivesGained)
+                    Received = new EconomyAmount(Currencies.Lives, option.LivesGained)
                 };
             }
             else
