@@ -64,12 +64,12 @@ public class QuestPool : ScriptableObject {
 	 * Make a random new quest to replace the existing daily quest.
 	 */
 	private Quest GetRandomDailyQuestPrefab(Quest current, int currentDay) {
-		// Chooses the first season whose EndDay is 0 or below, or later than currentDay. When none
+		// Chooses the first season whose EndDay is 0 or below, or currentDay or later. When none
 		// qualifies, it falls back to the last season.
 		int poolIndex = 0;
 		for (; poolIndex < dailyQuestSeasons.Length - 1; poolIndex++) {
 			var pool = dailyQuestSeasons[poolIndex];
-			if (pool.EndDay <= 0 || pool.EndDay > currentDay) {
+			if (pool.EndDay <= 0 || pool.EndDay >= currentDay) {
 				break;
 			}
 		}
