@@ -1143,9 +1143,11 @@ public class Player : Singleton<Player>
 		mails.Add(mail);
 		using(var save = Persistence.BeginSave())
 		{
-			// The new mail takes the slot just past the previous count.
-			save.SetString(string.Format(MailKeyFormat, mails.Count-1), mail.GetSerialized());
-			save.SetInt(MailCountKey, mails.Count);
+			// The new mail takes the slot just past the stored count, which still counts mail that
+			// failed to load, so no later mail's slot is written over.
+			var slot = Persistence.GetInt(MailCountKey, 0);
+			save.SetString(string.Format(MailKeyFormat, slot), mail.GetSerialized());
+			save.SetInt(MailCountKey, slot + 1);
 		}
 		Debug.LogFormat(this, "Received mail {0} (total of {1})", mail, mails.Count);
 
