@@ -151,11 +151,17 @@ public class Team : Singleton<Team>
     }
 
     /// <summary>
-    /// Sends one Removed event per old slot, in order from zero.
+    /// Unloads each member's doll and portraits, then sends one Removed event per old slot, in
+    /// order from zero.
     /// </summary>
     public void Clear()
     {
         int count = this.members.Count;
+        for (int i = 0; i < count; i++)
+        {
+            this.members[i].UnloadDoll();
+            this.members[i].UnloadPortraits();
+        }
         this.members.Clear();
         this.Commit();
 
