@@ -51,7 +51,7 @@ public class Ads : Singleton<Ads>
 				Debug.Log ("Show Ad");
 
 				// Gameplay is frozen while the ad is on screen and music is ducked; "hide" and
-				// "failed" put the time scale back to 1.
+				// "failed" put the time scale and the music back.
 				Time.timeScale = 0;
 				if (!SoundPlayer.IsMusicMuted) {
 					SoundPlayer.ChangeMusicUserVolume (.05f);
@@ -77,6 +77,9 @@ public class Ads : Singleton<Ads>
 				Debug.Log ("Failed Ad");
 
 				Time.timeScale = 1;
+				if (!SoundPlayer.IsMusicMuted) {
+					SoundPlayer.ChangeMusicUserVolume (1f);
+				}
 				StartCoroutine (DelayFetch ());
 				AdShowFailed ();
 			}
