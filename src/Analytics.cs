@@ -78,7 +78,7 @@ public static class Analytics {
 
     /// <summary>
     /// Writes one JSON object per line; numbers stay unquoted and other values are quoted with
-    /// newlines, carriage returns and quotes escaped; null values are skipped.
+    /// backslashes, newlines, carriage returns and quotes escaped; null values are skipped.
     /// </summary>
     private static void EmitToDump(string name, Dictionary<string, object> annotatedEventData) {
         var sb = new StringBuilder();
@@ -100,7 +100,7 @@ public static class Analytics {
             if (pair.Value is int || pair.Value is float || pair.Value is double || pair.Value is long) {
                 sb.Append(pair.Value.ToString());
             } else {
-                sb.Append("\"" + pair.Value.ToString().Replace("\n", @"\n").Replace("\r", @"\r").Replace("\"", @"\""").Replace("'", @"\'") + "\"");
+                sb.Append("\"" + pair.Value.ToString().Replace("\\", @"\\").Replace("\n", @"\n").Replace("\r", @"\r").Replace("\"", @"\""") + "\"");
             }
         }
 
