@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -107,7 +108,7 @@ public class RunJobsTests
 		Assert.Contains("countdownView/countdownText: GO!", Host.Show());
 		TestGame.Run(Chain(FindChain(3).ToArray()), "wait 0.33");
 		// The gain's "+N" label eases out over the second half of its half-second life.
-		TMPro.TextMeshProUGUI label = Host.Find("UI/PlayMenu/scoreCounter").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.text.StartsWith("+"));
+		TextMeshProUGUI label = Host.Find("UI/PlayMenu/scoreCounter").GetComponentsInChildren<TextMeshProUGUI>().Single(t => t.text.StartsWith("+"));
 		Assert.InRange(label.color.a, 0.5f, 0.7f);
 		TestGame.Run("wait 0.67");
 		// Three drops at 100 per 100 each, times the team's 10 + 10 + 12 points per pop.
