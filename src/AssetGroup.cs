@@ -9,15 +9,14 @@ public abstract class AssetGroup
     public Ty LoadAsset<Ty>(string assetName) where Ty : UnityEngine.Object
     {
         // The hard cast throws if the asset exists but is of another type.
-        return (Ty)((object)this.LoadAsset(assetName));
+        return (Ty)this.LoadAsset(assetName);
     }
 
     public ComponentTy LoadPrefab<ComponentTy>(string assetName) where ComponentTy : Component
     {
-        GameObject gameObject = this.LoadAsset<GameObject>(assetName);
         // Returns the component on the prefab asset itself, not on an instance; callers must
         // instantiate it themselves.
-        return gameObject.GetComponent<ComponentTy>();
+        return this.LoadAsset<GameObject>(assetName).GetComponent<ComponentTy>();
     }
 
     public static AssetGroup CreateStreamed(string path)
