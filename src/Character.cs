@@ -194,10 +194,9 @@ public class Character : ScriptableObject
         // "InflatedPortrait" becomes the regular portrait.
         if (this.portraitSprite == null || this.inflatedPortraitSprite == null)
         {
-            UnityEngine.Object[] array = Character.shopdexAssetGroup.LoadAssets(this.CharacterId + "Portrait");
-            foreach (UnityEngine.Object obj in array)
+            foreach (UnityEngine.Object asset in Character.shopdexAssetGroup.LoadAssets(this.CharacterId + "Portrait"))
             {
-                Sprite sprite = obj as Sprite;
+                Sprite sprite = asset as Sprite;
                 if (sprite == null)
                 {
                     continue;
