@@ -231,7 +231,7 @@ public class CharacterRecord : ScriptableObject
 			{
 				return "Scan or unlock ingredient Shopkins to reveal!";
 			}
-			return string.Format("{0} points per pop.", Formatting.ScorePer100Format(this.GetScorePer100(new int?(this.levelIndex))));
+			return string.Format("{0} points per pop.", Formatting.ScorePer100Format(this.GetScorePer100(this.levelIndex)));
 		}
 	}
 }
