@@ -13,7 +13,7 @@ public static class AnimatorUtils {
     /// normalizedTime keeps rising past 1 on looping clips.
     /// </summary>
     public static bool IsDone(Animator animator, int layer, int stateNameHash) {
-        var si = animator.GetCurrentAnimatorStateInfo(layer);
-        return si.shortNameHash != stateNameHash || si.normalizedTime > 1f - Mathf.Epsilon;
+        var stateInfo = animator.GetCurrentAnimatorStateInfo(layer);
+        return stateInfo.shortNameHash != stateNameHash || stateInfo.normalizedTime > 1f - Mathf.Epsilon;
     }
 }

@@ -95,14 +95,14 @@ public class Jar : MonoBehaviour, IPointerClickHandler {
 
         tapParticles.gameObject.SetActive(false);
         lidRemovedParticles.Stop();
-        var m = baseLidRemovedParticleMaterial;
+        var particleMaterial = baseLidRemovedParticleMaterial;
         if (character.FeatureParticleMaterial != null) {
-            m = character.FeatureParticleMaterial;
+            particleMaterial = character.FeatureParticleMaterial;
         }
 
         // Assigned through sharedMaterial, so the change applies to the renderer's material asset
         // reference rather than a per-instance copy.
-        lidRemovedParticles.GetComponent<ParticleSystemRenderer>().sharedMaterial = m;
+        lidRemovedParticles.GetComponent<ParticleSystemRenderer>().sharedMaterial = particleMaterial;
     }
 
     protected void OnLidRemoved() {
