@@ -50,7 +50,7 @@ public class Team : Singleton<Team>
         // The save is a comma-separated list of character asset names written by Commit.
         string selectionSave = 
             Persistence.GetString(SelectionKey, string.Empty);
-        string[] defaultMembers =
+        string[] memberNames =
             selectionSave.Split(
                 new char[] { ',' },
                 System.StringSplitOptions.RemoveEmptyEntries);
@@ -58,9 +58,9 @@ public class Team : Singleton<Team>
         // are skipped and trigger a rewrite.
         for (int i = 0;
              this.members.Count < this.memberLimit &&
-             i < defaultMembers.Length; i++)
+             i < memberNames.Length; i++)
         {
-            Character character = Shopdex.Main.GetCharacter(defaultMembers[i]);
+            Character character = Shopdex.Main.GetCharacter(memberNames[i]);
             if (!character)
             {
                 changed = true;
@@ -109,9 +109,9 @@ public class Team : Singleton<Team>
     {
         if (index < this.members.Count)
         {
-            Character careMember = this.members[index];
-            careMember.UnloadDoll();
-            careMember.UnloadPortraits();
+            Character replacedMember = this.members[index];
+            replacedMember.UnloadDoll();
+            replacedMember.UnloadPortraits();
             this.members.RemoveAt(index);
         }
         this.members.Insert(index, member);
