@@ -30,10 +30,10 @@ public class Mail : ScriptableObject {
 		return content.GetSerialized();
     }
 
-    public bool LoadSerialized(string str) {
+    public bool LoadSerialized(string serialized) {
 		// Starts with fresh content. On failure, the returned false leaves the content partly
 		// loaded.
 		content = new MailContent();
-		return content.LoadSerialized(str);
+		return content.LoadSerialized(serialized);
     }
 }

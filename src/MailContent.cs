@@ -69,10 +69,10 @@ public class MailContent {
 		return JsonUtility.ToJson(this, prettyPrint: false);
 	}
 
-	public bool LoadSerialized(string str) {
+	public bool LoadSerialized(string serialized) {
 		// Overwrites fields present in the JSON and leaves the rest as they were; this always
 		// reports success, even for text that parsed to nothing.
-		JsonUtility.FromJsonOverwrite(str, this);
+		JsonUtility.FromJsonOverwrite(serialized, this);
 		return true;
 	}
 
