@@ -21,17 +21,17 @@ public class PlayWithTeamSizeQuest : Quest {
 	}
 
 	public override string GetDescription() {
-        string smaller;
+        string helpers;
 		if(minimumTeamSize == 1) {
-            smaller = "a helper Shopkin";
+            helpers = "a helper Shopkin";
 		} else {
-            smaller = string.Format("{0} helper Shopkins", minimumTeamSize);
+            helpers = string.Format("{0} helper Shopkins", minimumTeamSize);
 		}
 
 		if(TargetAmount == 1) {
-			return string.Format("Bring {0} with you", smaller) + TimelineSuffix;
+			return string.Format("Bring {0} with you", helpers) + TimelineSuffix;
 		} else {
-			return string.Format("Bring {0} with you for {1} games", smaller, TargetAmount) + TimelineSuffix;
+			return string.Format("Bring {0} with you for {1} games", helpers, TargetAmount) + TimelineSuffix;
 		}
 	}
 }
