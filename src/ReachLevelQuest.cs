@@ -1,7 +1,7 @@
 public class ReachLevelQuest : Quest {
 
 	/// <summary>
-	/// This is not used by any of the shown code.
+	/// Nothing calls this.
 	/// </summary>
 	protected override int GetInitialProgress() {
 		return 1;
