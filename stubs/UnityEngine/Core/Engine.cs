@@ -33,12 +33,12 @@ namespace UnityEngine {
 		}
 
 		static List<(MethodInfo, RuntimeInitializeLoadType)> Hooks() {
-			var stubs = typeof(Engine).Assembly.GetName().Name;
+			var engineAssembly = typeof(Engine).Assembly.GetName().Name;
 			foreach (var a in AppDomain.CurrentDomain.GetAssemblies().ToArray())
 				if (!a.IsDynamic) foreach (var r in a.GetReferencedAssemblies()) if (!r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft")) try { Assembly.Load(r); } catch { }
 			var l = new List<(MethodInfo, RuntimeInitializeLoadType)>();
 			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-				if (!a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == stubs))
+				if (!a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == engineAssembly))
 					foreach (var t in Types(a))
 						foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 							if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is RuntimeInitializeOnLoadMethodAttribute at) l.Add((m, at.loadType));
@@ -137,7 +137,7 @@ namespace UnityEngine {
 		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method) {
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy) {
-				Debug.LogErrorFormat("Coroutine couldn't be m_Started because the game object '{0}' is inactive!", owner.name);
+				Debug.LogErrorFormat("Coroutine couldn't be started because the game object '{0}' is inactive!", owner.name);
 				return null;
 			}
 			var r = new Coroutine { owner = owner, routine = routine, method = method };
