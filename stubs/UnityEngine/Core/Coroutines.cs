@@ -58,9 +58,9 @@ namespace UnityEngine {
 					case Coroutine c: if (c.done) continue; c.waiter = this; return;
 					case AsyncOperation a: if (a.isDone) continue; return;
 					case IEnumerator e:
-						var n = inner = Engine.StartRoutine(owner, e, null);
-						if (n == null || n.done) continue;
-						wait = n; n.waiter = this; return;
+						inner = Engine.StartRoutine(owner, e, null);
+						if (inner == null || inner.done) continue;
+						wait = inner; inner.waiter = this; return;
 					default: wait = null; return;
 				}
 			}
