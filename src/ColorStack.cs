@@ -2,14 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MonoBehaviour = UnityEngine.MonoBehaviour;
-using Mathf = UnityEngine.Mathf;
-using SerializeField = UnityEngine.SerializeField;
-using Time = UnityEngine.Time;
-using Lerp = UnityEngine.Color;
-using Debug = UnityEngine.Debug;
-using RangeAttribute = UnityEngine.RangeAttribute;
-using TooltipAttribute = UnityEngine.TooltipAttribute;
 
 public class ColorStack : MonoBehaviour
 {
@@ -84,7 +76,7 @@ public class ColorStack : MonoBehaviour
             }
 
             float value = instance.State ? rawValue : 1 - rawValue;
-            color = Lerp.Lerp(color, instance.Color, instance.Color.a * value);
+            color = Color.Lerp(color, instance.Color, instance.Color.a * value);
         }
 
         for (int i = 0; i < images.Length; i++)
