@@ -66,10 +66,9 @@ public class ConfigurationOption : MonoBehaviour, BasicButton.IClickHandler
 
         void UpdateVisuals()
         {
-                const bool hasOnOption = true;
                 button.BumpTarget = state ? onBump : offBump;
                 // Exactly one of the two containers is active for each state.
-                onContainer.gameObject.SetActive(state == hasOnOption);
+                onContainer.gameObject.SetActive(state);
                 offContainer.gameObject.SetActive(!state);
         }
 }
