@@ -72,17 +72,17 @@ public class FooterButton : MonoBehaviour {
 		if (last == Names.None) {
 			// Content swaps before the pop-in, since nothing is on screen yet.
 			ChangeContent(next);
-			AnimatorUtils.PlayAnimation(animator, 0, EnterId, 0);
+			AnimatorUtils.PlayAnimation(animator, Menu.BaseLayerIndex, EnterId, 0);
 		}
 		// Case: No more
 		else if (next == Names.None) {
 			// Exit keeps the old content visible while it pops out.
-			AnimatorUtils.PlayAnimation(animator, 0, ExitId, 0);
+			AnimatorUtils.PlayAnimation(animator, Menu.BaseLayerIndex, ExitId, 0);
 		}
 		// Case: Some new kind
 		else {
 			// The swap waits for OnFlipTrigger, fired mid-spin by an animation event.
-			AnimatorUtils.PlayAnimation(animator, 0, FlipId, 0);
+			AnimatorUtils.PlayAnimation(animator, Menu.BaseLayerIndex, FlipId, 0);
 		}
 	}
 

@@ -104,7 +104,7 @@ public class Menu : MonoBehaviour {
 
 		if(!customEnterExitAnimations) {
 			if(animator != null) {
-				AnimatorUtils.PlayAnimation(animator, 0, EnterStateId, 0);
+				AnimatorUtils.PlayAnimation(animator, BaseLayerIndex, EnterStateId, 0);
 			}
 		}
 	}
@@ -130,9 +130,9 @@ public class Menu : MonoBehaviour {
 	protected IEnumerator AnimateOut () {
 		if (!customEnterExitAnimations) {
 			if(animator != null) {
-				AnimatorUtils.PlayAnimation(animator, 0, ExitStateId, 0);
+				AnimatorUtils.PlayAnimation(animator, BaseLayerIndex, ExitStateId, 0);
 
-				while(!AnimatorUtils.IsDone(animator, 0, ExitStateId)) {
+				while(!AnimatorUtils.IsDone(animator, BaseLayerIndex, ExitStateId)) {
 					yield return null;
 				}
 			}
@@ -175,7 +175,7 @@ public class Menu : MonoBehaviour {
 			if(animator != null) {
 				// Starts at normalized time 1, so the enter state shows its final pose without
 				// replaying.
-				AnimatorUtils.PlayAnimation(animator, 0, EnterStateId, 1);
+				AnimatorUtils.PlayAnimation(animator, BaseLayerIndex, EnterStateId, 1);
 			}
 		}
 
