@@ -367,7 +367,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     // Counts outstanding counter animations; the promise fires when the last one ends.
     int waits = 0;
-    Action lambda = delegate
+    Action onCounterAnimationEnded = delegate
     {
       --waits;
       if (waits == 0)
@@ -379,13 +379,13 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     if (coinCounter.Value != Singleton<Player>.Shared.Coins)
     {
       ++waits;
-      coinCounter.AnimateTo(Singleton<Player>.Shared.Coins, economyAnimationDuration).DidEnd(lambda);
+      coinCounter.AnimateTo(Singleton<Player>.Shared.Coins, economyAnimationDuration).DidEnd(onCounterAnimationEnded);
     }
     
     if (gemCounter.Value != Singleton<Player>.Shared.Gems)
     {
       ++waits;
-      gemCounter.AnimateTo(Singleton<Player>.Shared.Gems, economyAnimationDuration).DidEnd(lambda);
+      gemCounter.AnimateTo(Singleton<Player>.Shared.Gems, economyAnimationDuration).DidEnd(onCounterAnimationEnded);
     }
     
     // If both counters already match the player, nothing is to wait for and the promise ends now.
