@@ -21,10 +21,10 @@ public class CollectionDialog : Singleton<CollectionDialog>, RecipePartView.ICli
     #region Actions
     bool BasicButton.IClickHandler.OnClicked(BasicButton source)
     {
-        var component = source.GetComponent<FooterButton>();
-        if (component != null)
+        var footerButton = source.GetComponent<FooterButton>();
+        if (footerButton != null)
         {
-            switch (component.Current)
+            switch (footerButton.Current)
             {
                 case FooterButton.Names.Scan:
                 {
