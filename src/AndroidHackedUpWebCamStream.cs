@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A `WebStreamCam` implementation that bridges with Android Java code to provide
+/// A `WebCamStream` implementation that bridges with Android Java code to provide
 /// access to the camera on Android.
 /// </summary>
 public class AndroidHackedUpWebCamStream : WebCamStream
