@@ -155,7 +155,7 @@ public class CollectionDialog : Singleton<CollectionDialog>, RecipePartView.ICli
 
     void Tab.IResponder.OnClicked(Tab source)
     {
-        var tab = source.GetComponent<RecipeGroupTab>();
+        var recipeGroupTab = source.GetComponent<RecipeGroupTab>();
         // Tabs cannot be switched during guided tutorial navigation.
         if (Tutorial.State.NavigationMode != Tutorial.NavigationModes.Normal)
         {
@@ -195,7 +195,7 @@ public class CollectionDialog : Singleton<CollectionDialog>, RecipePartView.ICli
             var recipeGroupView = recipeGroupViews[i];
             // Only the view whose group matches the selected tab stays active; the "view all" tab
             // and view both have a null group, so they match each other.
-            recipeGroupView.gameObject.SetActive(recipeGroupView.RecipeGroup == tab.RecipeGroup);
+            recipeGroupView.gameObject.SetActive(recipeGroupView.RecipeGroup == recipeGroupTab.RecipeGroup);
         }
     }
     #endregion
