@@ -77,10 +77,10 @@ public class Game : Singleton<Game>
 		this.state = Game.States.Playing;
 		this.UpdateForStateChange();
 		Singleton<MenuController>.Shared.Show(Singleton<PlayMenu>.Shared);
-		CharacterRecord[] array = new CharacterRecord[Singleton<Team>.Shared.MemberCount];
-		for (int i = 0; i < array.Length; i++)
+		CharacterRecord[] teamRecords = new CharacterRecord[Singleton<Team>.Shared.MemberCount];
+		for (int i = 0; i < teamRecords.Length; i++)
 		{
-			array[i] = Singleton<Player>.Shared.GetRecord(Singleton<Team>.Shared.GetMember(i));
+			teamRecords[i] = Singleton<Player>.Shared.GetRecord(Singleton<Team>.Shared.GetMember(i));
 		}
 		Character[] dropsPrefabs = Tutorial.State.Play.DropPrefabsOverride;
 		// The tutorial override is used only if it supplies exactly DropTypeCount prefabs.
@@ -90,7 +90,7 @@ public class Game : Singleton<Game>
 			dropsPrefabs = Shopdex.Main.GetRandomCharactersForDrops(Singleton<Play>.Shared.DropTypeCount, Singleton<Team>.Shared.GetMembers());
 		}
 		Singleton<Play>.Shared.BeginRun(dropsPrefabs);
-		Analytics.ReportPlayBegin(array, Singleton<Boosts>.Shared);
+		Analytics.ReportPlayBegin(teamRecords, Singleton<Boosts>.Shared);
 	}
 
 	public void ShowPostGame(PlayResult result)
@@ -154,10 +154,9 @@ public class Game : Singleton<Game>
 	private void UpdateForStateChange()
 	{
 		Singleton<QualityController>.Shared.SetFramerate((this.state != Game.States.Playing && this.state != Game.States.PostGame) ? QualityController.Framerates.Iphone4 : QualityController.Framerates.Ipad2);
-		Game.States states = this.state;
 		// The play layer is drawn from Playing through PostPostGame and masked out otherwise. The
 		// framerate drops already at PostPostGame.
-		if (states == Game.States.Playing || states == Game.States.PostGame || states == Game.States.PostPostGame)
+		if (this.state == Game.States.Playing || this.state == Game.States.PostGame || this.state == Game.States.PostPostGame)
 		{
 			Camera.main.cullingMask |= this.playLayer.value;
 		}
