@@ -702,8 +702,7 @@ public class Player : Singleton<Player>
 	{
 		allTimeBestScore = Persistence.GetInt(AllTimeBestScoreKey, -1);
 
-		var now = DateTime.Now;
-		var todayIndex = DateUtils.GetDayIndex(now);
+		var todayIndex = DateUtils.GetDayIndex(DateTime.Now);
 		dailyBestScoreDay = Persistence.GetInt(DailyBestScoreDayKey, -1);
 		if(dailyBestScoreDay == todayIndex)
 		{
@@ -728,8 +727,7 @@ public class Player : Singleton<Player>
 			result.IsNewAllTimeBestScore = true;
 		}
 
-		var now = DateTime.Now;
-		UpdateDailyBestScoreRollover(now, save);
+		UpdateDailyBestScoreRollover(DateTime.Now, save);
 		if(dailyBestScore < 0 || score > dailyBestScore)
 		{
 			dailyBestScore = score;
@@ -765,8 +763,7 @@ public class Player : Singleton<Player>
 
 	private void AwakeQuests(Persistence.ISave save)
 	{
-		var now = DateTime.Now;
-		var todayIndex = DateUtils.GetDayIndex(now);
+		var todayIndex = DateUtils.GetDayIndex(DateTime.Now);
 
 		// Days since this install's first run, so AwakeAB must have set firstRunDay first.
 		var analyticsDay = GetAnalyticsDay(DateTime.Now) - firstRunDay;
@@ -1030,8 +1027,7 @@ public class Player : Singleton<Player>
 		if(isAnyCharacterAtCap)
 		{
 			Debug.LogFormat(this, "Found character at cap, sending mail");
-			var mail = characterCapMail.Create();
-			RecieveMail(mail);
+			RecieveMail(characterCapMail.Create());
 			characterCapMailSent = true;
 			save.SetBool(CharacterCapMailSentKey, characterCapMailSent);
 		}
@@ -1267,7 +1263,7 @@ public class Player : Singleton<Player>
 			teamExperiences[i] = record.Experience;
 		}
 
-		var operand = new PlayResultOperand
+		return new PlayResultOperand
 		{
 			Coins = coins,
 			Gems = gems,
@@ -1278,6 +1274,5 @@ public class Player : Singleton<Player>
 			DailyQuest = dailyQuest.Status,
 			MainlineQuest = mainlineQuest.Status,
 		};
-		return operand;
 	}
 }
