@@ -91,10 +91,10 @@ public static class Persistence
 
 	public static DateTime? GetDate(string key, DateTimeKind kind)
 	{
-		string @string = Persistence.GetString(key, string.Empty);
+		string stored = Persistence.GetString(key, string.Empty);
 		DateTime value;
 		// A missing key reads as an empty string, which fails to parse and yields null.
-		if (DateTime.TryParseExact(@string, "yyyy-MM-dd'T'HH:mm:ss.fffK", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out value))
+		if (DateTime.TryParseExact(stored, "yyyy-MM-dd'T'HH:mm:ss.fffK", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out value))
 		{
 			if (kind == DateTimeKind.Local && value.Kind != DateTimeKind.Local)
 			{

@@ -7,7 +7,7 @@ public static class SaveExtensions
 	/// Converts to the requested kind before formatting, and uses the same pattern that GetDate
 	/// parses.
 	/// </summary>
-	public static void SetDate(this Persistence.ISave @this, string key, DateTime val, DateTimeKind kind)
+	public static void SetDate(this Persistence.ISave save, string key, DateTime val, DateTimeKind kind)
 	{
 		if (kind == DateTimeKind.Local && val.Kind != DateTimeKind.Local)
 		{
@@ -17,12 +17,12 @@ public static class SaveExtensions
 		{
 			val = val.ToUniversalTime();
 		}
-		@this.SetString(key, val.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK", DateTimeFormatInfo.InvariantInfo));
+		save.SetString(key, val.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK", DateTimeFormatInfo.InvariantInfo));
 	}
 
-	public static void SetBool(this Persistence.ISave @this, string key, bool val)
+	public static void SetBool(this Persistence.ISave save, string key, bool val)
 	{
 		// Stored as 0 or 1 to match GetBool.
-		@this.SetInt(key, (!val) ? 0 : 1);
+		save.SetInt(key, (!val) ? 0 : 1);
 	}
 }
