@@ -44,7 +44,7 @@ public class Ads : Singleton<Ads>
 	{
 		HZIncentivizedAd.Fetch();
 
-		HZIncentivizedAd.AdDisplayListener sdk_Ads_Status_Change = delegate(string adState, string adTag)
+		HZIncentivizedAd.AdDisplayListener displayListener = delegate(string adState, string adTag)
 		{
 			if (adState.Equals("show")) {
 				Debug.Log ("--------");
@@ -96,7 +96,7 @@ public class Ads : Singleton<Ads>
 			if (adState.Equals("audio_finished")) {}
 		};
 
-		HZIncentivizedAd.SetDisplayListener(sdk_Ads_Status_Change);
+		HZIncentivizedAd.SetDisplayListener(displayListener);
 	}
 
 	private IEnumerator DelayFetch ()
