@@ -171,7 +171,7 @@ public static class Analytics {
 
         // Checks the first six BoostNames values by index, so boosts numbered 6 and higher are
         // never reported.
-        for (var i = 0; i < 6; ++i) {
+        for (var i = 0; i < Boosts.BoostNameCount; ++i) {
             var boostName = (BoostNames)i;
             var state = boosts.GetState(boostName);
 
