@@ -697,15 +697,15 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
                 continue;
             }
 
-            float currencyPerGem = (float)option.GemsGained / option.CurrencyCost;
+            float gemsPerCurrency = (float)option.GemsGained / option.CurrencyCost;
             if (!baseValue.HasValue)
             {
-                baseValue = currencyPerGem;
+                baseValue = gemsPerCurrency;
                 option.ChangeValue(1);
             }
             else
             {
-                option.ChangeValue(currencyPerGem / baseValue.Value);
+                option.ChangeValue(gemsPerCurrency / baseValue.Value);
             }
         }
     }
@@ -716,15 +716,15 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
         for (int i = 0; i < coinBuyOptions.Length; i++)
         {
             var option = coinBuyOptions[i];
-            float currencyPerCoin = (float)option.CoinsGained / option.GemCost;
+            float coinsPerGem = (float)option.CoinsGained / option.GemCost;
             if (i == 0)
             {
-                baseValue = currencyPerCoin;
+                baseValue = coinsPerGem;
                 option.Value = 1;
             }
             else
             {
-                option.Value = currencyPerCoin / baseValue;
+                option.Value = coinsPerGem / baseValue;
             }
         }
     }
@@ -735,15 +735,15 @@ public class Market : Singleton<Market>, Purchasing.IStoreListener
         for (int i = 0; i < lifeBuyOptions.Length; i++)
         {
             var option = lifeBuyOptions[i];
-            float currencyPerLife = (float)option.LivesGained / option.GemCost;
+            float livesPerGem = (float)option.LivesGained / option.GemCost;
             if (i == 0)
             {
-                baseValue = currencyPerLife;
+                baseValue = livesPerGem;
                 option.Value = 1;
             }
             else
             {
-                option.Value = currencyPerLife / baseValue;
+                option.Value = livesPerGem / baseValue;
             }
         }
     }
