@@ -8,8 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-using Debug = UnityEngine.Debug;
-
 public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IInitializePotentialDragHandler, IDragHandler, IEndDragHandler {
 	public static readonly Color DollDim_Color = new Color(0.6f, 0.6f, 0.6f, 1f);
 	public static readonly Color DollHighlight_Color = new Color(1f, 1f, 1f, 1f);
@@ -25,7 +23,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 	public static int ChainSubstantialId { get; private set; }
 
 	
-	private const int InvalidPointerId = -2147483648;
+	private const int InvalidPointerId = int.MinValue;
 	
 	private States state;
 	public States State {
@@ -413,8 +411,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 
 
 	public Drop CreateChefHat() {
-		Drop drop = this.ObtainDrop(this.chefHatSource);
-		return drop;
+		return this.ObtainDrop(this.chefHatSource);
 	}
 
 	/// <summary>
