@@ -537,10 +537,10 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 		assistCharge += amount;
 		// Only whole units of charge become stock; the fraction stays in the meter. Example:
 		// charge 0.7 plus 0.6 gives 1.3, so stock rises by 1 and charge becomes 0.3.
-		int integraCharge = (int)assistCharge;
-		if (integraCharge > 0) {
-			assistCharge = Mathf.Clamp(assistCharge - integraCharge, 0f, 1f);
-			assistStock = Mathf.Clamp(assistStock + integraCharge, 0, assistCapacity);
+		int wholeCharge = (int)assistCharge;
+		if (wholeCharge > 0) {
+			assistCharge = Mathf.Clamp(assistCharge - wholeCharge, 0f, 1f);
+			assistStock = Mathf.Clamp(assistStock + wholeCharge, 0, assistCapacity);
 		}
 
 		// At full stock the partial charge is zeroed so the meter cannot show progress that could
@@ -951,13 +951,13 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 			// members raise every chain's score.
 			teamScorePer100 += memberRecord.GetScorePer100();
 
-			AssistTeamMemberView instaceView = Singleton<PlayMenu>.Shared.AssistTeamMemberViews[i];
+			AssistTeamMemberView memberView = Singleton<PlayMenu>.Shared.AssistTeamMemberViews[i];
 
 			teamMembers[i] = new TeamMember() {
 				Character = member,
 				Assist = assist,
 				LevelIndex = memberRecord.LevelIndex,
-				View = instaceView,
+				View = memberView,
 			};
 		}
 
