@@ -75,7 +75,7 @@ public class ScoreCounter : MonoBehaviour
 	/// <summary>
 	/// Ramps up over 0.2 s after start and down over the last 0.5 s. It is 0 outside the window.
 	/// </summary>
-	private float SmoohtInOut (float startTime, float duration)
+	private float SmoothInOut (float startTime, float duration)
 	{
 		return Mathf.InverseLerp (0f, 0.2f, Time.time - startTime) * Mathf.InverseLerp (0f, 0.5f, startTime + duration - Time.time);
 	}
@@ -95,12 +95,12 @@ public class ScoreCounter : MonoBehaviour
 		float totalSmoothOut = 0;
 		for (int i = 0; i < this.instances.Count; i++) {
 			var instance = this.instances [i];
-			totalSmoothIn += SmoohtInOut (instance.StartTime, duration);
+			totalSmoothIn += SmoothInOut (instance.StartTime, duration);
 		}
 
 		for (int i = 0; i < this.instances.Count; i++) {
 			var instance = this.instances [i];
-			totalSmoothOut += SmoohtInOut (instance.StartTime, duration);
+			totalSmoothOut += SmoothInOut (instance.StartTime, duration);
 
 			// Number
 			float numberProgress = Mathf.Clamp01 ((Time.time - instance.StartTime) / instance.TickDuration);
@@ -116,16 +116,16 @@ public class ScoreCounter : MonoBehaviour
 
 				float curveValue = this.additionCurve.Evaluate (progress);
 
-				float soffetValue = Easing.BackEase (0, 1, 1, Mathf.InverseLerp (0, 0.3f, linearProgress));
+				float popInValue = Easing.BackEase (0, 1, 1, Mathf.InverseLerp (0, 0.3f, linearProgress));
 				float fadeValue = Easing.PowerIn (1, 0, 3, Mathf.InverseLerp (0.5f, 1, linearProgress));
-				float alphaValue = soffetValue * fadeValue * Easing.PowerIn (1, 0, 2, secondaryProgress);
+				float scaleValue = popInValue * fadeValue * Easing.PowerIn (1, 0, 2, secondaryProgress);
 
 				float squishValue = Mathf.Lerp (this.additionSquishAmount * Mathf.Sin (linearProgress * this.additionSquishRate), 0, Mathf.InverseLerp (0, this.additionSquishDuration, linearProgress));
 				float squishX = Mathf.Pow (2, squishValue);
 
 				instance.AdditionVisuals.color = SetAlpha (instance.AdditionVisuals.color, fadeValue);
-				instance.AdditionVisuals.transform.position = Get (this.additionPivots, curveValue * this.additionPivots.Length) + new Vector3 (0, 2, 1) * Mathf.Pow (secondaryProgress, 1.4f);
-				instance.AdditionVisuals.transform.localScale = new Vector3 (squishX, 1f / squishX, 1f) * alphaValue;
+				instance.AdditionVisuals.transform.position = GetPathPosition (this.additionPivots, curveValue * this.additionPivots.Length) + new Vector3 (0, 2, 1) * Mathf.Pow (secondaryProgress, 1.4f);
+				instance.AdditionVisuals.transform.localScale = new Vector3 (squishX, 1f / squishX, 1f) * scaleValue;
 
 				if (linearProgress >= 1f) {
 					Destroy (instance.AdditionVisuals.gameObject);
@@ -154,7 +154,7 @@ public class ScoreCounter : MonoBehaviour
 		return curve.keys [curve.length - 1].time;
 	}
 
-	private Vector3 Get (Transform[] pivots, float index)
+	private Vector3 GetPathPosition (Transform[] pivots, float index)
 	{
 		// Both indices are clamped, so values past the ends of the path stay on the first or last
 		// pivot.
