@@ -8,8 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-using Debug = UnityEngine.Debug;
-
 public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IInitializePotentialDragHandler, IDragHandler, IEndDragHandler {
 	public static readonly Color DollDim_Color = new Color(0.6f, 0.6f, 0.6f, 1f);
 	public static readonly Color DollHighlight_Color = new Color(1f, 1f, 1f, 1f);
@@ -25,7 +23,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 	public static int ChainSubstantialId { get; private set; }
 
 	
-	private const int InvalidPointerId = -2147483648;
+	private const int InvalidPointerId = int.MinValue;
 	
 	private States state;
 	public States State {
@@ -413,8 +411,7 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 
 
 	public Drop CreateChefHat() {
-		Drop drop = this.ObtainDrop(this.chefHatSource);
-		return drop;
+		return this.ObtainDrop(this.chefHatSource);
 	}
 
 	/// <summary>
@@ -540,10 +537,10 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 		assistCharge += amount;
 		// Only whole units of charge become stock; the fraction stays in the meter. Example:
 		// charge 0.7 plus 0.6 gives 1.3, so stock rises by 1 and charge becomes 0.3.
-		int integraCharge = (int)assistCharge;
-		if (integraCharge > 0) {
-			assistCharge = Mathf.Clamp(assistCharge - integraCharge, 0f, 1f);
-			assistStock = Mathf.Clamp(assistStock + integraCharge, 0, assistCapacity);
+		int wholeCharge = (int)assistCharge;
+		if (wholeCharge > 0) {
+			assistCharge = Mathf.Clamp(assistCharge - wholeCharge, 0f, 1f);
+			assistStock = Mathf.Clamp(assistStock + wholeCharge, 0, assistCapacity);
 		}
 
 		// At full stock the partial charge is zeroed so the meter cannot show progress that could
@@ -954,13 +951,13 @@ public class Play : Singleton<Play>, IPointerDownHandler, IPointerUpHandler, IIn
 			// members raise every chain's score.
 			teamScorePer100 += memberRecord.GetScorePer100();
 
-			AssistTeamMemberView instaceView = Singleton<PlayMenu>.Shared.AssistTeamMemberViews[i];
+			AssistTeamMemberView memberView = Singleton<PlayMenu>.Shared.AssistTeamMemberViews[i];
 
 			teamMembers[i] = new TeamMember() {
 				Character = member,
 				Assist = assist,
 				LevelIndex = memberRecord.LevelIndex,
-				View = instaceView,
+				View = memberView,
 			};
 		}
 
