@@ -81,30 +81,28 @@ public class Assist_DripEffect : MonoBehaviour
     {
         // Old and new flags are compared so BeginMarking and EndMarking fire only when the stage
         // enters or leaves Dripping.
-        bool flag = this.IsColliders(this.stage);
-        bool flag2 = this.IsEnabled(this.stage);
+        bool wasMarking = this.IsColliders(this.stage);
         this.stage = newStage;
-        bool flag3 = this.IsColliders(this.stage);
-        bool flag4 = this.IsEnabled(this.stage);
+        bool isMarking = this.IsColliders(this.stage);
+        bool isEnabled = this.IsEnabled(this.stage);
         for (int i = 0; i < this.drips.Length; i++)
         {
-            Assist_DripEffect.DripData dripData = this.drips[i];
-            dripData.NineSlice.gameObject.SetActive(flag4);
+            this.drips[i].NineSlice.gameObject.SetActive(isEnabled);
         }
-        if (flag != this.IsColliders(this.stage))
+        if (wasMarking != this.IsColliders(this.stage))
         {
             for (int j = 0; j < this.drips.Length; j++)
             {
-                Assist_DripEffect.DripData dripData2 = this.drips[j];
-                for (int k = 0; k < dripData2.Colliders.Length; k++)
+                Assist_DripEffect.DripData dripData = this.drips[j];
+                for (int k = 0; k < dripData.Colliders.Length; k++)
                 {
-                    if (flag3)
+                    if (isMarking)
                     {
-                        this.assist.BeginMarking(dripData2.Colliders[k].transform, dripData2.Colliders[k]);
+                        this.assist.BeginMarking(dripData.Colliders[k].transform, dripData.Colliders[k]);
                     }
                     else
                     {
-                        this.assist.EndMarking(dripData2.Colliders[k].transform);
+                        this.assist.EndMarking(dripData.Colliders[k].transform);
                     }
                 }
             }
@@ -115,10 +113,10 @@ public class Assist_DripEffect : MonoBehaviour
         {
             for (int l = 0; l < this.drips.Length; l++)
             {
-                Assist_DripEffect.DripData dripData3 = this.drips[l];
+                Assist_DripEffect.DripData dripData = this.drips[l];
                 for (int m = 0; m < this.splatParticles.Length; m++)
                 {
-                    this.splatParticles[m].transform.position = dripData3.NineSlice.transform.position + Vector3.down * 0.5f;
+                    this.splatParticles[m].transform.position = dripData.NineSlice.transform.position + Vector3.down * 0.5f;
                     this.splatParticles[m].Emit(4);
                 }
             }
