@@ -154,34 +154,34 @@ public class Assist_DripEffect : MonoBehaviour
             {
                 Assist_DripEffect.DripData dripData = this.drips[i];
                 RectTransform rectTransform = dripData.NineSlice.transform as RectTransform;
-                // Each drip has its own delay, so f is negative until that drip's start and both
+                // Each drip has its own delay, so elapsed is negative until that drip's start and both
                 // fractions then clamp to 0.
-                float f = Time.time - (this.triggerTime + dripData.Delay);
-                float num = Mathf.InverseLerp(0f, this.splatDuration, f);
+                float elapsed = Time.time - (this.triggerTime + dripData.Delay);
+                float splat = Mathf.InverseLerp(0f, this.splatDuration, elapsed);
                 // Growth runs from splatDuration to Duration; Duration must exceed splatDuration
                 // or InverseLerp gives no ramp.
-                float num2 = Mathf.InverseLerp(this.splatDuration, dripData.Duration, f);
-                Vector2 vector = dripData.SizeDelta * Easing.PowerIn(0f, 1f, 2f, num2);
+                float growth = Mathf.InverseLerp(this.splatDuration, dripData.Duration, elapsed);
+                Vector2 inflation = dripData.SizeDelta * Easing.PowerIn(0f, 1f, 2f, growth);
                 Vector2 inflationWeights = dripData.NineSlice.GetInflationWeights();
-                Vector2 vector2 = dripData.RTInfo.OffsetMin;
-                Vector2 vector3 = dripData.RTInfo.OffsetMax;
-                vector2 -= Vector2.Scale(vector, inflationWeights);
+                Vector2 offsetMin = dripData.RTInfo.OffsetMin;
+                Vector2 offsetMax = dripData.RTInfo.OffsetMax;
+                offsetMin -= Vector2.Scale(inflation, inflationWeights);
                 // The weights split the growth between edges; with weight (0,1) all vertical
                 // growth goes to the min edge.
-                vector3 += Vector2.Scale(vector, new Vector2(1f - inflationWeights.x, 1f - inflationWeights.y));
-                if (num < 1f)
+                offsetMax += Vector2.Scale(inflation, new Vector2(1f - inflationWeights.x, 1f - inflationWeights.y));
+                if (splat < 1f)
                 {
-                    Vector2 b = (vector2 + vector3) / 2f;
-                    Vector2 a = Vector2.Lerp(Vector2.zero, b, num);
-                    // The parabola num*(1-num) peaks at 0.25 at mid-splat, so with splatSwing
+                    Vector2 center = (offsetMin + offsetMax) / 2f;
+                    Vector2 splatCenter = Vector2.Lerp(Vector2.zero, center, splat);
+                    // The parabola splat*(1-splat) peaks at 0.25 at mid-splat, so with splatSwing
                     // (0,1) the drip rises 0.25 units and settles back.
-                    a += this.splatSwing * num * (1f - num);
-                    vector2 += a - b;
-                    vector3 += a - b;
+                    splatCenter += this.splatSwing * splat * (1f - splat);
+                    offsetMin += splatCenter - center;
+                    offsetMax += splatCenter - center;
                 }
-                rectTransform.offsetMin = vector2;
-                rectTransform.offsetMax = vector3;
-                rectTransform.localScale = dripData.RTInfo.Scale * Easing.PowerIn(0f, 1f, 1f, num);
+                rectTransform.offsetMin = offsetMin;
+                rectTransform.offsetMax = offsetMax;
+                rectTransform.localScale = dripData.RTInfo.Scale * Easing.PowerIn(0f, 1f, 1f, splat);
             }
         }
     }
