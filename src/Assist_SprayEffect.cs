@@ -21,8 +21,7 @@ public class Assist_SprayEffect : MonoBehaviour
     {
         for (int i = 0; i < this.sprayParticles.Length; i++)
         {
-            UnityEngine.ParticleSystem particleSystem = this.sprayParticles[i];
-            UnityEngine.ParticleSystem.EmissionModule emission = particleSystem.emission;
+            UnityEngine.ParticleSystem.EmissionModule emission = this.sprayParticles[i].emission;
             emission.enabled = false;
         }
     }
@@ -43,8 +42,7 @@ public class Assist_SprayEffect : MonoBehaviour
         }
         for (int i = 0; i < this.sprayParticles.Length; i++)
         {
-            UnityEngine.ParticleSystem particleSystem = this.sprayParticles[i];
-            UnityEngine.ParticleSystem.EmissionModule emission = particleSystem.emission;
+            UnityEngine.ParticleSystem.EmissionModule emission = this.sprayParticles[i].emission;
             // With triggerTime at -1 the window covers times from -1 to sprayDuration-1, which has
             // already passed, so emission stays off.
             emission.enabled = (Time.time >= this.triggerTime && Time.time < this.triggerTime + this.sprayDuration);
