@@ -26,7 +26,7 @@ public class DropSpawn : MonoBehaviour
     public Vector2 GetConsistentSpawnPosition(int index, int count)
     {
         // Spaces points evenly across the width. A count of 1 gives the centre.
-        float tween = count > 1 ? (float)index / (float)(count - 1) : 0.5f;
+        float tween = count > 1 ? (float)index / (count - 1) : 0.5f;
         float halfWidth = size.x * 0.5f;
 
         return transform.TransformPoint(new Vector2(
