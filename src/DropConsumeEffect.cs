@@ -251,20 +251,20 @@ public class DropConsumeEffect : MonoBehaviour
 
     protected float GetLerp_PowerIn(float time0, float time1, float delay, float duration, float power)
     {
-        var elapsed0 = Mathf.Pow(Mathf.InverseLerp(0, duration, time0 - delay), power);
-        var elapsed1 = Mathf.Pow(Mathf.InverseLerp(0, duration, time1 - delay), power);
+        var progress0 = Mathf.Pow(Mathf.InverseLerp(0, duration, time0 - delay), power);
+        var progress1 = Mathf.Pow(Mathf.InverseLerp(0, duration, time1 - delay), power);
 
         // This is the fraction of the remaining distance to cover this frame. When applied to the
         // current value, it lands exactly on the target when the curve reaches 1.
-        return (elapsed0 >= 1.0f) ? 1.0f : (elapsed1 - elapsed0) / (1.0f - elapsed0);
+        return (progress0 >= 1.0f) ? 1.0f : (progress1 - progress0) / (1.0f - progress0);
     }
 
     protected float GetLerp_PowerInOut(float time0, float time1, float delay, float duration, float power)
     {
-        var elapsed0 = PowerInOut(Mathf.InverseLerp(0, duration, time0 - delay), power);
-        var elapsed1 = PowerInOut(Mathf.InverseLerp(0, duration, time1 - delay), power);
+        var progress0 = PowerInOut(Mathf.InverseLerp(0, duration, time0 - delay), power);
+        var progress1 = PowerInOut(Mathf.InverseLerp(0, duration, time1 - delay), power);
 
-        return (elapsed0 >= 1.0f) ? 1.0f : (elapsed1 - elapsed0) / (1.0f - elapsed0);
+        return (progress0 >= 1.0f) ? 1.0f : (progress1 - progress0) / (1.0f - progress0);
     }
 
     protected float PowerInOut(float value, float power)
