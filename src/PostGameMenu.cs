@@ -91,7 +91,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 				// storm uses the market's skip cost for its particle count.
 				if (Singleton<Market>.Shared.AttemptSkipMainlineQuest().WasSuccessful) {
 					Singleton<MenuController>.Shared.AnimateEconomyUpdate();
-					gemStormPrefab.CreateAndPlay(Singleton<MenuController>.Shared.GemCounter.CenterPivot, source.transform, 0.5f, Singleton<Market>.Shared.SkipMainlineQuestGemCost);
+					gemStormPrefab.CreateAndPlay(Singleton<MenuController>.Shared.GemCounter.CenterPivot, source.transform, ParticleStorm.StandardDuration, Singleton<Market>.Shared.SkipMainlineQuestGemCost);
 				} else {
 					Singleton<BuyDialog>.Shared.Show(BuyDialog.Pages.Gems);
 				}

@@ -107,7 +107,7 @@ public class ProfileDialog : Singleton<ProfileDialog>, BasicButton.IClickHandler
                     coinStormPrefab.CreateAndPlay(
                         Singleton<MenuController>.Shared.CoinCounter.CenterPivot,
                         experienceBar.LevelNumberPivot,
-                        0.5f,
+                        ParticleStorm.StandardDuration,
                         record.Character.Rarity.LevelCapRaiseCoinCost);
                     UpdateStatus(record, ShowModes.Basic);
                     Singleton<MenuController>.Shared.AnimateEconomyUpdate();

@@ -226,7 +226,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
             gemPromise = gemStorm.CreateAndPlay(
                 closeButton.transform,
                 Singleton<MenuController>.Shared.GemCounter.CenterPivot,
-                0.5f,
+                ParticleStorm.StandardDuration,
                 gemCount
             );
             SoundPlayer.Play(coinSound, 1.0f, 1.0f);
@@ -238,7 +238,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
             coinPromise = coinStorm.CreateAndPlay(
                 closeButton.transform,
                 Singleton<MenuController>.Shared.CoinCounter.CenterPivot,
-                0.5f,
+                ParticleStorm.StandardDuration,
                 coinCount
             );
             SoundPlayer.Play(coinSound, 1.0f, 1.0f);
