@@ -204,10 +204,10 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
 
         // show the UI with animation
         menu.Animator.Play(Menu.EnterStateId, Menu.BaseLayerIndex, 0);
-        var ss = menu.SharedElements;
-        ss.BackButton = true;
-        ss.BackViaDialogFade = true;
-        Singleton<MenuController>.Shared.ChangeSharedElements(ss);
+        var sharedElements = menu.SharedElements;
+        sharedElements.BackButton = true;
+        sharedElements.BackViaDialogFade = true;
+        Singleton<MenuController>.Shared.ChangeSharedElements(sharedElements);
 
         panel.gameObject.SetActive(true);
     }
