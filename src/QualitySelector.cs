@@ -9,8 +9,8 @@ public class QualitySelector : MonoBehaviour
     private void Awake()
     {
         // If the screen is over 720p raise the quality level to compensate.
-        float minDimension = Mathf.Max(Screen.height, Screen.width);
-        if (minDimension > 1280)
+        float maxDimension = Mathf.Max(Screen.height, Screen.width);
+        if (maxDimension > 1280)
         {
             QualitySettings.SetQualityLevel(
                 QualitySettings.GetQualityLevel() + 1);
