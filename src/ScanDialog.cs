@@ -165,8 +165,7 @@ public class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandler, IMen
                                 videoRotationAngle = -videoRotationAngle;
                         }
 
-                        float aspect = (float)texture.width / (float)texture.height;
-                        previewAspectRatio.aspectRatio = aspect;
+                        previewAspectRatio.aspectRatio = (float)texture.width / (float)texture.height;
 
                         previewAspectRatio.transform.localEulerAngles = new Vector3(0f, 0f, videoRotationAngle);
                         if (videoVerticallyMirrored)
@@ -202,27 +201,27 @@ public class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandler, IMen
                 }
                 // Side of the centred square crop, clamped to the shorter edge, e.g. 640x480 with
                 // factor 0.5 gives 240.
-                int d = Mathf.Clamp(Mathf.RoundToInt(Mathf.Min(fullWidth, fullHeight) * captureSizeFactor), 0, Mathf.Min(fullWidth, fullHeight));
-                if (d == 0)
+                int cropSize = Mathf.Clamp(Mathf.RoundToInt(Mathf.Min(fullWidth, fullHeight) * captureSizeFactor), 0, Mathf.Min(fullWidth, fullHeight));
+                if (cropSize == 0)
                 {
                         Debug.LogErrorFormat(this, "Web cam stream is too small to capture from");
                         return;
                 }
-                Color32[] croppedData = new Color32[d * d];
-                for (int croppedX = 0; croppedX < d; ++croppedX)
+                Color32[] croppedData = new Color32[cropSize * cropSize];
+                for (int croppedX = 0; croppedX < cropSize; ++croppedX)
                 {
                         // The crop starts so the square sits in the centre, e.g. 320 - 120 = 200
                         // on a 640-wide frame.
-                        int fullX = Mathf.Max(0, fullWidth / 2 - d / 2) + croppedX;
-                        for (int croppedY = 0; croppedY < d; ++croppedY)
+                        int fullX = Mathf.Max(0, fullWidth / 2 - cropSize / 2) + croppedX;
+                        for (int croppedY = 0; croppedY < cropSize; ++croppedY)
                         {
-                                int fullY = Mathf.Max(0, fullHeight / 2 - d / 2) + croppedY;
+                                int fullY = Mathf.Max(0, fullHeight / 2 - cropSize / 2) + croppedY;
                                 // Pixel arrays are row major, so index is x plus y times the row
                                 // width.
-                                croppedData[croppedX + croppedY * d] = fullData[fullX + fullY * fullWidth];
+                                croppedData[croppedX + croppedY * cropSize] = fullData[fullX + fullY * fullWidth];
                         }
                 }
-                dataMatrixStream.AddFrame(croppedData, d, d);
+                dataMatrixStream.AddFrame(croppedData, cropSize, cropSize);
         }
 
         public void OnDataMatrixDecoded()
@@ -230,8 +229,7 @@ public class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandler, IMen
                 if (IsAnimationRunning) return;
 
                 string scanString = dataMatrixStream.LastDecodedData;
-                var shopdex = Shopdex.Main;
-                Character character = shopdex.GetCharacterWithScanString(scanString);
+                Character character = Shopdex.Main.GetCharacterWithScanString(scanString);
                 if (character != null)
                 {
                         bool wasAlreadyScanned;
