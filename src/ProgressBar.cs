@@ -39,17 +39,17 @@ public class ProgressBar : MonoBehaviour
     {
       // Cache the references we're interested in.
       var oldRect = foreground.rect;
-      // a is the fill, c the mask; both get left-centre anchors so the mask can grow rightward
+      // The fill and its mask both get left-centre anchors so the mask can grow rightward
       // from a fixed edge.
-      var (a, c) = (foreground, mask.rectTransform);
+      var (fill, maskRect) = (foreground, mask.rectTransform);
 
       // Configure a fixed anchor to the left.
-      (a.anchorMin, c.anchorMin) = (new Vector2(0, 0.5f), new Vector2(0, 0.5f));
-      (a.anchorMax, c.anchorMax) = (new Vector2(0, 0.5f), new Vector2(0, 0.5f));
+      (fill.anchorMin, maskRect.anchorMin) = (new Vector2(0, 0.5f), new Vector2(0, 0.5f));
+      (fill.anchorMax, maskRect.anchorMax) = (new Vector2(0, 0.5f), new Vector2(0, 0.5f));
 
       // Copy the adjusted layout values.
-      (c.anchoredPosition3D, a.sizeDelta, c.sizeDelta, c.pivot) = (a.anchoredPosition3D, oldRect.size, a.sizeDelta, a.pivot);
-      (c.localRotation, c.localScale) = (a.localRotation, a.localScale);
+      (maskRect.anchoredPosition3D, fill.sizeDelta, maskRect.sizeDelta, maskRect.pivot) = (fill.anchoredPosition3D, oldRect.size, fill.sizeDelta, fill.pivot);
+      (maskRect.localRotation, maskRect.localScale) = (fill.localRotation, fill.localScale);
 
       // Rescope the fill area as a child of the mask to respect proportions.
       Hierarchy.ChangeParent(foreground, mask, false);
