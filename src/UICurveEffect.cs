@@ -106,10 +106,10 @@ public class UICurveEffect : BaseMeshEffect
       float distAlong =         Vector2.Dot(delta, axisAlong);
       float distPerpendicular = Vector2.Dot(delta, axisPerpendicular);
 
-      Vector2 alongest = axisAlong * distAlong;
+      Vector2 projected = axisAlong * distAlong;
       // Each vertex's sideways offset becomes an arc angle of offset divided by radius; e.g.
       // offset 50 at radius 100 rotates it by 0.5 radians about the center.
-      Vector2 rotated = Rotate(alongest, distPerpendicular / distToTarget);
+      Vector2 rotated = Rotate(projected, distPerpendicular / distToTarget);
 
       vert.position = curveCenter + rotated;
       vh.SetUIVertex(vert, i);
@@ -119,8 +119,7 @@ public class UICurveEffect : BaseMeshEffect
   public void SetDirty()
   {
     // Requires a Graphic on the same object.
-    var g = GetComponent<Graphic>();
-    g.SetVerticesDirty();
+    GetComponent<Graphic>().SetVerticesDirty();
   }
 
   static Vector2 Rotate(Vector2 vector, float radians)
