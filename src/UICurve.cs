@@ -46,8 +46,7 @@ public class UICurve : MonoBehaviour
     {
       for (int i = 0; i < effects.Count; ++i)
       {
-        var effect = effects[i];
-        effect.SetDirty();
+        effects[i].SetDirty();
       }
     }
   }
