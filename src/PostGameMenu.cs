@@ -302,7 +302,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 
 		experiencePhase.gameObject.SetActive(true);
 
-		yield return StartCoroutine(SkippableAnimation(animator, 0, ExperienceEnterId));
+		yield return StartCoroutine(SkippableAnimation(animator, Menu.BaseLayerIndex, ExperienceEnterId));
 
 		skipReady = false;
 
@@ -343,7 +343,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 		skipReady = false;
 		yield return StartCoroutine(SkippableWait(phasePauseDuration * 0.5f));
 
-		yield return StartCoroutine(SkippableAnimation(animator, 0, ExperienceLeaveId));
+		yield return StartCoroutine(SkippableAnimation(animator, Menu.BaseLayerIndex, ExperienceLeaveId));
 		experiencePhase.gameObject.SetActive(false);
 
 		animatedSharedElements.AccountExperienceCounter = true;
@@ -378,7 +378,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 			dailyQuestStatus.Change(Singleton<Player>.Shared.DailyQuest, result.Before.DailyQuest, false);
 		}
 
-		yield return StartCoroutine(SkippableAnimation(animator, 0, PrimaryEnterId));
+		yield return StartCoroutine(SkippableAnimation(animator, Menu.BaseLayerIndex, PrimaryEnterId));
 
 		skipReady = false;
 
