@@ -204,10 +204,10 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
 
         // show the UI with animation
         menu.Animator.Play(Menu.EnterStateId, Menu.BaseLayerIndex, 0);
-        var ss = menu.SharedElements;
-        ss.BackButton = true;
-        ss.BackViaDialogFade = true;
-        Singleton<MenuController>.Shared.ChangeSharedElements(ss);
+        var sharedElements = menu.SharedElements;
+        sharedElements.BackButton = true;
+        sharedElements.BackViaDialogFade = true;
+        Singleton<MenuController>.Shared.ChangeSharedElements(sharedElements);
 
         panel.gameObject.SetActive(true);
     }
@@ -226,7 +226,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
             gemPromise = gemStorm.CreateAndPlay(
                 closeButton.transform,
                 Singleton<MenuController>.Shared.GemCounter.CenterPivot,
-                0.5f,
+                ParticleStorm.StandardDuration,
                 gemCount
             );
             SoundPlayer.Play(coinSound, 1.0f, 1.0f);
@@ -238,7 +238,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
             coinPromise = coinStorm.CreateAndPlay(
                 closeButton.transform,
                 Singleton<MenuController>.Shared.CoinCounter.CenterPivot,
-                0.5f,
+                ParticleStorm.StandardDuration,
                 coinCount
             );
             SoundPlayer.Play(coinSound, 1.0f, 1.0f);
