@@ -63,7 +63,7 @@ public class BuyDialog : Singleton<BuyDialog>, BasicButton.IClickHandler, IMenuL
 			if (source == coinOptionButtons[i]) {
 				var result = market.AttemptBuy(market.CoinBuyOptions[i]);
 				if (result.WasSuccessful) {
-					coinStormPrefab.CreateAndPlay(source.transform, Singleton<MenuController>.Shared.CoinCounter.CenterPivot, 0.5f, result.Received.Count);
+					coinStormPrefab.CreateAndPlay(source.transform, Singleton<MenuController>.Shared.CoinCounter.CenterPivot, ParticleStorm.StandardDuration, result.Received.Count);
 					Singleton<MenuController>.Shared.AnimateEconomyUpdate();
 				} else {
 					ShowPage(Pages.Gems);

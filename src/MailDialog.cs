@@ -163,7 +163,7 @@ public class MailDialog
 
 		// The wait happens only when a storm actually starts; it uses real seconds so a paused
 		// time scale does not stall the dialog.
-		var promise = economyStorm.CreateAndPlay(economyAmount, completeButton.transform, 0.5f);
+		var promise = economyStorm.CreateAndPlay(economyAmount, completeButton.transform, ParticleStorm.StandardDuration);
 		if(promise != null) {
 			yield return new WaitForRealSeconds(economyStormWaitDuration);
 		}

@@ -610,7 +610,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 		));
 
 		foreach (var reward in result.AccountExperienceGained.LevelUpRewards) {
-			economyStormPrefab.CreateAndPlay(reward, accountExperienceBar.LevelNumberPivot, 0.5f);
+			economyStormPrefab.CreateAndPlay(reward, accountExperienceBar.LevelNumberPivot, ParticleStorm.StandardDuration);
 
 			// Level-up rewards are staggered by 0.1 real seconds. After the last one, a 0.9 s wait
 			// lets the storms and counters settle.
