@@ -89,7 +89,7 @@ public class Assist_DripEffect : MonoBehaviour
         {
             this.drips[i].NineSlice.gameObject.SetActive(isEnabled);
         }
-        if (wasMarking != this.IsColliders(this.stage))
+        if (wasMarking != isMarking)
         {
             for (int j = 0; j < this.drips.Length; j++)
             {
